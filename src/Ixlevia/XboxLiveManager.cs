@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace Ixlevia
+{
+    /// <summary>
+    /// Holds no members and does nothing as shown.
+    /// </summary>
+    public class XboxLiveManager : MonoBehaviour
+    {
+        #region Public
+
+        #endregion Public
+
+        #region Private
+
+        #endregion Private
+    }
+}
