@@ -305,6 +305,7 @@ public class ClearAnimation : MonoBehaviour
             }
 
             AchievementChecker.CheckClearAchievement(isNoHint, isNoRedo, Time, Score, isHighLevel, isMiddleLevel);
+            StartCoroutine("DelayJingle");
         });
     }
 
