@@ -46,11 +46,17 @@ public class CardManager : MonoBehaviour
     /// <summary>
     /// A run is held by the cursor.
     /// </summary>
-    public bool isSelected { get; private set; }
+    public bool isSelected
+    {
+        get { return this.selectedDummys.Count > 0; }
+    }
     /// <summary>
     /// Cards are moving; the cursor takes no input until they stop. It stays true after the clear.
     /// </summary>
-    public bool isCardAction { get; private set; }
+    public bool isCardAction
+    {
+        get { return this.cardActionCount > 0 || this.releasedRuns.Count == ClearReleaseNum; }
+    }
     public bool isFinishClearAnimation
     {
         get { return this.clearAnimation.FinishAllAnimation; }
@@ -73,7 +79,6 @@ public class CardManager : MonoBehaviour
     private int selectedColumn;
     private int selectedRow;
     private int cardActionCount = 0;
-    private bool isClear = false;
     private bool isUsedHint = false;
     private bool isUsedRedo = false;
 
@@ -529,7 +534,6 @@ public class CardManager : MonoBehaviour
     /// </summary>
     private void SelectCards(int column, int row)
     {
-        this.isSelected = true;
         this.selectedColumn = column;
         this.selectedRow = row;
 
@@ -569,7 +573,6 @@ public class CardManager : MonoBehaviour
             Destroy(dummy.gameObject);
         }
         this.selectedDummys.Clear();
-        this.isSelected = false;
     }
 
     /// <summary>
@@ -662,7 +665,6 @@ public class CardManager : MonoBehaviour
     /// </summary>
     private void Clear()
     {
-        this.isClear = true;
         this.gameDisplay.StopTimeCount();
         this.cursor.FadeOut();
 
@@ -743,13 +745,8 @@ public class CardManager : MonoBehaviour
     /// </summary>
     private void AddCardAction(Tween tween)
     {
-        this.isCardAction = true;
         this.cardActionCount++;
-        tween.OnComplete(() =>
-        {
-            this.cardActionCount--;
-            this.isCardAction = this.cardActionCount > 0 || this.isClear;
-        });
+        tween.OnComplete(() => this.cardActionCount--);
     }
 
     /// <summary>

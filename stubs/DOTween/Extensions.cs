@@ -57,22 +57,12 @@ namespace DG.Tweening
 
         public static Tweener DOMoveX(this Transform target, float endValue, float duration)
         {
-            return Tweener.Create(target, () => target.position.x, x =>
-            {
-                Vector3 v = target.position;
-                v.x = x;
-                target.position = v;
-            }, endValue, duration, LerpFloat);
+            return Tweener.Create(target, () => target.position.x, x => target.position = new Vector3(x, target.position.y, target.position.z), endValue, duration, LerpFloat);
         }
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration)
         {
-            return Tweener.Create(target, () => target.position.y, y =>
-            {
-                Vector3 v = target.position;
-                v.y = y;
-                target.position = v;
-            }, endValue, duration, LerpFloat);
+            return Tweener.Create(target, () => target.position.y, y => target.position = new Vector3(target.position.x, y, target.position.z), endValue, duration, LerpFloat);
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
@@ -82,22 +72,12 @@ namespace DG.Tweening
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
-            return Tweener.Create(target, () => target.localPosition.x, x =>
-            {
-                Vector3 v = target.localPosition;
-                v.x = x;
-                target.localPosition = v;
-            }, endValue, duration, LerpFloat);
+            return Tweener.Create(target, () => target.localPosition.x, x => target.localPosition = new Vector3(x, target.localPosition.y, target.localPosition.z), endValue, duration, LerpFloat);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            return Tweener.Create(target, () => target.localPosition.y, y =>
-            {
-                Vector3 v = target.localPosition;
-                v.y = y;
-                target.localPosition = v;
-            }, endValue, duration, LerpFloat);
+            return Tweener.Create(target, () => target.localPosition.y, y => target.localPosition = new Vector3(target.localPosition.x, y, target.localPosition.z), endValue, duration, LerpFloat);
         }
 
         public static Tweener DORotateQuaternion(this Transform target, Quaternion endValue, float duration)
@@ -105,12 +85,8 @@ namespace DG.Tweening
             return Tweener.Create(target, () => target.rotation, q => target.rotation = q, endValue, duration, Slerp);
         }
 
-        public static Tweener DOFade(this Image target, float endValue, float duration)
-        {
-            return Tweener.Create(target, () => target.color.a, a => target.color = WithAlpha(target.color, a), endValue, duration, LerpFloat);
-        }
-
-        public static Tweener DOFade(this Text target, float endValue, float duration)
+        /// <summary>Image and Text.</summary>
+        public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
             return Tweener.Create(target, () => target.color.a, a => target.color = WithAlpha(target.color, a), endValue, duration, LerpFloat);
         }

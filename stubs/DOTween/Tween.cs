@@ -9,8 +9,7 @@ namespace DG.Tweening
     {
         Unset,
         Linear,
-        OutQuad,
-        OutExpo,
+        OutExpo
     }
 
     public delegate void TweenCallback();
@@ -93,7 +92,7 @@ namespace DG.Tweening
                 case Ease.Linear:
                     return p;
                 case Ease.OutExpo:
-                    return p >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * p);
+                    return 1f - (float)Math.Pow(2, -10 * p);
                 default:
                     return 1f - (1f - p) * (1f - p);
             }

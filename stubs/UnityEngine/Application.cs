@@ -12,37 +12,16 @@ namespace UnityEngine
     {
         internal const float FrameTime = 1f / 60f;
         internal const double Epsilon = 1e-6;
-        internal static double timeValue;
-        internal static double unscaledTimeValue;
-
-        public static float timeScale { get; set; } = 1f;
 
         public static float deltaTime
-        {
-            get { return FrameTime * timeScale; }
-        }
-
-        public static float unscaledDeltaTime
         {
             get { return FrameTime; }
         }
 
-        public static float time
+        /// <summary>Game time since Engine.Reset (waits, delayed Destroy): FrameCount frames of 1/60 s.</summary>
+        internal static double now
         {
-            get { return (float)timeValue; }
-        }
-
-        internal static void Advance()
-        {
-            timeValue += (double)FrameTime * timeScale;
-            unscaledTimeValue = Engine.FrameCount / 60.0;
-        }
-
-        internal static void Reset()
-        {
-            timeValue = 0;
-            unscaledTimeValue = 0;
-            timeScale = 1f;
+            get { return Engine.FrameCount * (double)FrameTime; }
         }
     }
 
@@ -57,7 +36,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4
@@ -66,8 +44,7 @@ namespace UnityEngine
     public enum StackTraceLogType
     {
         None = 0,
-        ScriptOnly = 1,
-        Full = 2
+        ScriptOnly = 1
     }
 
     public static class Application
@@ -113,7 +90,7 @@ namespace UnityEngine
         }
 
         /// <summary>UNITY_PERSISTENT_DATA_PATH, else a folder under the user's local application data.</summary>
-        public static string persistentDataPath
+        internal static string persistentDataPath
         {
             get
             {
@@ -198,11 +175,6 @@ namespace UnityEngine
             return false;
         }
 
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
         public static int GetInt(string key, int defaultValue)
         {
             return TryGet(key, "int", out string value) ? int.Parse(value, CultureInfo.InvariantCulture) : defaultValue;
@@ -211,11 +183,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value)
         {
             Values[key] = new KeyValuePair<string, string>("int", value.ToString(CultureInfo.InvariantCulture));
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
         }
 
         public static float GetFloat(string key, float defaultValue)
@@ -245,45 +212,20 @@ namespace UnityEngine
         }
     }
 
-    public interface ILogger
-    {
-        bool logEnabled { get; set; }
-        void LogFormat(LogType logType, string format, params object[] args);
-    }
-
     /// <summary>Prints to the console; warnings and errors get a prefix.</summary>
     public static class Debug
     {
-        private sealed class ConsoleLogger : ILogger
-        {
-            public bool logEnabled { get; set; } = true;
+        private static readonly Logger logger = new Logger();
 
-            public void LogFormat(LogType logType, string format, params object[] args)
-            {
-                Write(logType, string.Format(format, args));
-            }
-
-            internal void Write(LogType logType, object message)
-            {
-                if (!logEnabled)
-                {
-                    return;
-                }
-                string prefix = logType == LogType.Warning ? "Warning: " : logType == LogType.Log ? string.Empty : "Error: ";
-                Console.Out.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
-            }
-        }
-
-        private static readonly ConsoleLogger logger = new ConsoleLogger();
-
-        public static ILogger unityLogger
+        public static Logger unityLogger
         {
             get { return logger; }
         }
 
-        private static void Write(LogType logType, object message)
+        internal static void Write(LogType logType, object message)
         {
-            logger.Write(logType, message);
+            string prefix = logType == LogType.Warning ? "Warning: " : logType == LogType.Log ? string.Empty : "Error: ";
+            Console.Out.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
         }
 
         public static void Log(object message)
@@ -301,9 +243,21 @@ namespace UnityEngine
             Write(LogType.Error, message);
         }
 
-        public static void LogException(Exception exception)
+        internal static void LogException(Exception exception)
         {
             Write(LogType.Exception, exception);
+        }
+    }
+
+    public sealed class Logger
+    {
+        internal Logger()
+        {
+        }
+
+        public void LogFormat(LogType logType, string format, params object[] args)
+        {
+            Debug.Write(logType, string.Format(format, args));
         }
     }
 }

@@ -100,7 +100,7 @@ namespace UnityEngine
             }
         }
 
-        public void StopAllCoroutines()
+        internal void StopAllCoroutines()
         {
             foreach (Coroutine co in coroutines.ToArray())
             {

@@ -13,9 +13,7 @@ namespace UnityEngine
 
     public enum SpriteDrawMode
     {
-        Simple = 0,
-        Sliced = 1,
-        Tiled = 2
+        Sliced = 1
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -23,7 +21,7 @@ namespace UnityEngine
         public Sprite sprite;
         public SpriteDrawMode drawMode;
         public Color color = Color.white;
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1f, 1f);
     }
 
     public sealed class Canvas : Behaviour
@@ -48,7 +46,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<int, string> stateNames = new Dictionary<int, string>();
 
-        public float speed = 1f;
         [NonSerialized]
         private string stateName = string.Empty;
         [NonSerialized]
@@ -91,7 +88,7 @@ namespace UnityEngine
         {
             if (enableCalled)
             {
-                normalizedTime += deltaTime * speed;
+                normalizedTime += deltaTime;
             }
         }
     }
@@ -114,18 +111,13 @@ namespace UnityEngine
 
         public int shortNameHash
         {
-            get { return Animator.StringToHash(stateName ?? string.Empty); }
-        }
-
-        public bool IsName(string name)
-        {
-            return stateName == name;
+            get { return Animator.StringToHash(stateName); }
         }
     }
 
     /// <summary>
     /// Plays nothing: clip time advances with frames and a non-looping clip stops after its
-    /// length. PlayOneShot prints "[se] clip volume v" and is recorded in OneShots.
+    /// length. PlayOneShot prints "[se] clip volume v".
     /// </summary>
     public sealed class AudioSource : Behaviour
     {
@@ -136,9 +128,6 @@ namespace UnityEngine
         private bool playing;
         [NonSerialized]
         private float playTime;
-
-        /// <summary>Engine-internal: every PlayOneShot since Engine.Reset, as "clip name volume v".</summary>
-        public static readonly List<string> OneShots = new List<string>();
 
         public bool isPlaying
         {
@@ -159,19 +148,12 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip)
         {
-            PlayOneShot(clip, 1f);
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
             if (clip == null)
             {
                 Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
                 return;
             }
-            string line = clip.name + " volume " + (volume * volumeScale).ToString("0.###", CultureInfo.InvariantCulture);
-            OneShots.Add(line);
-            Console.Out.WriteLine("[se] " + line);
+            Console.Out.WriteLine("[se] " + clip.name + " volume " + volume.ToString("0.###", CultureInfo.InvariantCulture));
         }
 
         internal void Tick(float deltaTime)

@@ -5,11 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -19,31 +15,16 @@ namespace UnityEngine
         }
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public virtual void Reset()
-        {
-        }
     }
 
-    /// <summary>Counts unscaled frame time (each frame is 1/60 s; there is no wall clock).</summary>
+    /// <summary>Counts frame time like WaitForSeconds (each frame is 1/60 s; there is no wall clock).</summary>
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
+        private readonly float waitTime;
         private double waitUntil = -1;
-
-        public float waitTime { get; set; }
 
         public WaitForSecondsRealtime(float time)
         {
@@ -56,9 +37,9 @@ namespace UnityEngine
             {
                 if (waitUntil < 0)
                 {
-                    waitUntil = Time.unscaledTimeValue + waitTime;
+                    waitUntil = Time.now + waitTime;
                 }
-                if (Time.unscaledTimeValue + Time.Epsilon < waitUntil)
+                if (Time.now + Time.Epsilon < waitUntil)
                 {
                     return true;
                 }
@@ -83,33 +64,18 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
     /// <summary>Done on the frame after it was made.</summary>
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         private readonly int startFrame = Engine.FrameCount;
 
-        public bool isDone
+        internal bool isDone
         {
             get { return Engine.FrameCount > startFrame; }
         }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         private enum Wait
         {
@@ -161,7 +127,7 @@ namespace UnityEngine
             switch (wait)
             {
                 case Wait.Seconds:
-                    ready = Time.timeValue + Time.Epsilon >= waitUntil;
+                    ready = Time.now + Time.Epsilon >= waitUntil;
                     break;
                 case Wait.Custom:
                     ready = !((CustomYieldInstruction)waitObject).keepWaiting;
@@ -229,7 +195,7 @@ namespace UnityEngine
             {
                 case WaitForSeconds seconds:
                     wait = Wait.Seconds;
-                    waitUntil = Time.timeValue + seconds.seconds;
+                    waitUntil = Time.now + seconds.seconds;
                     return true;
                 case CustomYieldInstruction custom:
                     wait = Wait.Custom;

@@ -19,10 +19,10 @@ namespace UnityEngine
     ///   them inactive until registered), else AddComponent on an active object calls Awake at once.
     /// - Frame() runs one 1/60 s frame: input advance, Start pass, Update, coroutines, LateUpdate,
     ///   audio/animator time, end of frame (destroy queue, then a pending scene load).
-    /// - Reset() destroys everything (OnDisable/OnDestroy run) and clears input, time,
-    ///   Resources registrations, the PlayerPrefs cache, pending loads, AudioSource.OneShots, and
-    ///   seeds Random with 0 (so runs repeat).
-    /// Also engine-internal: Input.SetKey/SetButton/SetAxis, Resources.Register, AudioSource.OneShots.
+    /// - Reset() destroys everything (OnDisable/OnDestroy run) and clears input, time (FrameCount),
+    ///   Resources registrations, the PlayerPrefs cache, pending loads, and seeds Random with 0
+    ///   (so runs repeat).
+    /// Also engine-internal: Input.SetKey/SetButton/SetAxis, Resources.Register.
     /// Script methods (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy) are found
     /// by reflection; an exception in one is printed (as Unity logs it) and the frame goes on.
     /// </summary>
@@ -34,8 +34,6 @@ namespace UnityEngine
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<Behaviour> behaviours = new List<Behaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<AudioSource> audioSources = new List<AudioSource>();
-        internal static readonly List<Animator> animators = new List<Animator>();
         private static readonly List<Behaviour> pendingAwake = new List<Behaviour>();
         private static readonly List<Object> destroyQueue = new List<Object>();
         private static readonly List<KeyValuePair<Object, double>> delayedDestroys = new List<KeyValuePair<Object, double>>();
@@ -70,18 +68,15 @@ namespace UnityEngine
         /// <summary>Makes go (and its tree) a prefab template, out of the scene.</summary>
         public static void MakePrefab(GameObject go)
         {
-            if (go.transform.parent != null)
-            {
-                go.transform.Attach(null, -1);
-            }
+            go.transform.Attach(null, -1);
             go.template = true;
         }
 
         public static IEnumerable<GameObject> RootObjects()
         {
-            foreach (GameObject go in objects.ToArray())
+            foreach (GameObject go in SceneObjects())
             {
-                if (!go.destroyed && go.transform.parent == null && !go.template)
+                if (go.transform.parent == null)
                 {
                     yield return go;
                 }
@@ -91,7 +86,6 @@ namespace UnityEngine
         public static void Frame()
         {
             FrameCount++;
-            Time.Advance();
             Input.Advance();
 
             foreach (Behaviour b in behaviours.ToArray())
@@ -124,13 +118,16 @@ namespace UnityEngine
                     Call(b, LateUpdateCall);
                 }
             }
-            foreach (AudioSource source in audioSources.ToArray())
+            foreach (Behaviour b in behaviours.ToArray())
             {
-                source.Tick(Time.unscaledDeltaTime);
-            }
-            foreach (Animator animator in animators.ToArray())
-            {
-                animator.Tick(Time.deltaTime);
+                if (b is AudioSource source)
+                {
+                    source.Tick(Time.deltaTime);
+                }
+                else if (b is Animator animator)
+                {
+                    animator.Tick(Time.deltaTime);
+                }
             }
 
             EndOfFrame();
@@ -150,14 +147,10 @@ namespace UnityEngine
             objects.Clear();
             behaviours.Clear();
             coroutines.Clear();
-            audioSources.Clear();
-            animators.Clear();
             pendingAwake.Clear();
             destroyQueue.Clear();
             delayedDestroys.Clear();
-            AudioSource.OneShots.Clear();
             FrameCount = 0;
-            Time.Reset();
             Input.Reset();
             Resources.Reset();
             PlayerPrefs.Reset();
@@ -190,14 +183,6 @@ namespace UnityEngine
             if (c is Behaviour b)
             {
                 behaviours.Add(b);
-            }
-            if (c is AudioSource source)
-            {
-                audioSources.Add(source);
-            }
-            if (c is Animator animator)
-            {
-                animators.Add(animator);
             }
         }
 
@@ -339,7 +324,7 @@ namespace UnityEngine
         {
             if (t > 0f)
             {
-                delayedDestroys.Add(new KeyValuePair<Object, double>(obj, Time.timeValue + t));
+                delayedDestroys.Add(new KeyValuePair<Object, double>(obj, Time.now + t));
             }
             else if (!destroyQueue.Contains(obj))
             {
@@ -444,14 +429,6 @@ namespace UnityEngine
                     mb.StopAllCoroutines();
                 }
             }
-            if (c is AudioSource source)
-            {
-                audioSources.Remove(source);
-            }
-            if (c is Animator animator)
-            {
-                animators.Remove(animator);
-            }
         }
 
         internal static void LoadScene(string name)
@@ -463,7 +440,7 @@ namespace UnityEngine
         {
             for (int i = 0; i < delayedDestroys.Count; i++)
             {
-                if (Time.timeValue + Time.Epsilon >= delayedDestroys[i].Value)
+                if (Time.now + Time.Epsilon >= delayedDestroys[i].Value)
                 {
                     ScheduleDestroy(delayedDestroys[i].Key, 0f);
                     delayedDestroys.RemoveAt(i);

@@ -79,15 +79,11 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        public Component AddComponent(Type componentType)
+        private Component AddComponent(Type componentType)
         {
             if (componentType == typeof(RectTransform))
             {
                 return BecomeRectTransform();
-            }
-            if (typeof(Transform).IsAssignableFrom(componentType))
-            {
-                return transform;
             }
             if (typeof(UI.Graphic).IsAssignableFrom(componentType))
             {
@@ -175,24 +171,14 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>()
+        internal T GetComponentInChildren<T>()
         {
-            return GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
+            T[] all = GetComponentsInChildren<T>(false);
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
-
         /// <summary>Depth first, self included; inactive objects only with includeInactive.</summary>
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        internal T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
             CollectInChildren(this, includeInactive, list);
@@ -218,7 +204,7 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
+        internal T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)
             {
@@ -239,31 +225,27 @@ namespace UnityEngine
         //  Find
         //----------------------------------------------------------------------
 
-        /// <summary>An active scene object by name, or by a path "A/B" ("/A/B" starts at a root).</summary>
+        /// <summary>An active scene object by name, or by a path of names "A/B" (B right under A).</summary>
         public static GameObject Find(string name)
         {
             string[] parts = name.Split('/');
-            bool fromRoot = name.StartsWith("/");
-            string last = parts[parts.Length - 1];
             foreach (GameObject go in Engine.SceneObjects())
             {
-                if (go.name != last || !go.activeInHierarchy)
+                if (go.name != parts[parts.Length - 1] || !go.activeInHierarchy)
                 {
                     continue;
                 }
                 Transform t = go.transform;
-                bool match = true;
-                for (int i = parts.Length - 2; i >= 0 && match; i--)
+                int i = parts.Length - 2;
+                for (; i >= 0; i--)
                 {
-                    if (parts[i].Length == 0)
+                    t = t.parent;
+                    if (t == null || t.name != parts[i])
                     {
-                        match = i == 0 && t.parent == null;
                         break;
                     }
-                    t = t.parent;
-                    match = t != null && t.name == parts[i];
                 }
-                if (match && (!fromRoot || t.parent == null))
+                if (i < 0)
                 {
                     return go;
                 }
@@ -297,11 +279,6 @@ namespace UnityEngine
             return owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return owner.GetComponents<T>();
@@ -309,22 +286,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            return owner.GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return owner.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return owner.GetComponentsInChildren<T>(false);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return owner.GetComponentsInChildren<T>(includeInactive);
+            return owner.GetComponentInChildren<T>();
         }
 
         public T GetComponentInParent<T>()
@@ -351,12 +313,6 @@ namespace UnityEngine
             set { localPositionValue = value; }
         }
 
-        public Quaternion localRotation
-        {
-            get { return localRotationValue; }
-            set { localRotationValue = value; }
-        }
-
         public Vector3 localScale
         {
             get { return localScaleValue; }
@@ -375,18 +331,18 @@ namespace UnityEngine
             set { localRotationValue = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
-        public Vector3 lossyScale
+        private Vector3 lossyScale
         {
             get { return parentTransform == null ? localScaleValue : Vector3.Scale(parentTransform.lossyScale, localScaleValue); }
         }
 
-        public Vector3 TransformPoint(Vector3 point)
+        private Vector3 TransformPoint(Vector3 point)
         {
             Vector3 p = localPositionValue + localRotationValue * Vector3.Scale(localScaleValue, point);
             return parentTransform == null ? p : parentTransform.TransformPoint(p);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 point)
+        private Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
             p = Quaternion.Inverse(localRotationValue) * (p - localPositionValue);
@@ -410,10 +366,9 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentTransform; }
-            set { SetParent(value, true); }
         }
 
-        public Transform root
+        internal Transform root
         {
             get
             {

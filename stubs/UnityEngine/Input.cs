@@ -1,13 +1,11 @@
 // Stand-in for UnityEngine (Unity engine): Input (keys, buttons and axes fed by the player) and KeyCode.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     /// <summary>
     /// The player sets what is held (SetKey / SetButton / SetAxis); each frame starts with
-    /// Advance, so GetKeyDown is true on the first frame a key is held and GetKeyUp on the frame
-    /// it is released.
+    /// Advance, so GetKeyDown is true on the first frame a key is held.
     /// </summary>
     public static class Input
     {
@@ -22,21 +20,11 @@ namespace UnityEngine
 
         public static void SetKey(KeyCode key, bool isHeld)
         {
-            SetHeld(KeyName(key), isHeld);
+            SetButton(KeyName(key), isHeld);
         }
 
         /// <summary>A button by name, e.g. "joystick button 0".</summary>
         public static void SetButton(string name, bool isHeld)
-        {
-            SetHeld(name, isHeld);
-        }
-
-        public static void SetAxis(string name, float value)
-        {
-            axes[name] = value;
-        }
-
-        private static void SetHeld(string name, bool isHeld)
         {
             if (isHeld)
             {
@@ -46,6 +34,11 @@ namespace UnityEngine
             {
                 held.Remove(name);
             }
+        }
+
+        public static void SetAxis(string name, float value)
+        {
+            axes[name] = value;
         }
 
         internal static void Advance()
@@ -75,51 +68,18 @@ namespace UnityEngine
             return key.ToString();
         }
 
-        private static string KeyName(string name)
-        {
-            if (Enum.TryParse(name, true, out KeyCode key) && !name.Contains(" "))
-            {
-                return KeyName(key);
-            }
-            return name;
-        }
-
         //----------------------------------------------------------------------
         //  Unity API
         //----------------------------------------------------------------------
 
         public static bool GetKey(KeyCode key)
         {
-            return now.Contains(KeyName(key));
+            return GetButton(KeyName(key));
         }
 
         public static bool GetKeyDown(KeyCode key)
         {
-            string name = KeyName(key);
-            return now.Contains(name) && !before.Contains(name);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            string name = KeyName(key);
-            return !now.Contains(name) && before.Contains(name);
-        }
-
-        public static bool GetKey(string name)
-        {
-            return now.Contains(KeyName(name));
-        }
-
-        public static bool GetKeyDown(string name)
-        {
-            name = KeyName(name);
-            return now.Contains(name) && !before.Contains(name);
-        }
-
-        public static bool GetKeyUp(string name)
-        {
-            name = KeyName(name);
-            return !now.Contains(name) && before.Contains(name);
+            return GetButtonDown(KeyName(key));
         }
 
         public static bool GetButton(string buttonName)
@@ -132,30 +92,16 @@ namespace UnityEngine
             return now.Contains(buttonName) && !before.Contains(buttonName);
         }
 
-        public static bool GetButtonUp(string buttonName)
-        {
-            return !now.Contains(buttonName) && before.Contains(buttonName);
-        }
-
         public static float GetAxisRaw(string axisName)
         {
             return axes.TryGetValue(axisName, out float value) ? value : 0f;
-        }
-
-        public static float GetAxis(string axisName)
-        {
-            return GetAxisRaw(axisName);
         }
     }
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
         Tab = 9,
-        Clear = 12,
         Return = 13,
-        Pause = 19,
         Escape = 27,
         Space = 32,
         Alpha0 = 48,
@@ -194,34 +140,10 @@ namespace UnityEngine
         X = 120,
         Y = 121,
         Z = 122,
-        Delete = 127,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
         LeftArrow = 276,
-        Insert = 277,
-        Home = 278,
-        End = 279,
-        PageUp = 280,
-        PageDown = 281,
-        F1 = 282,
-        F2 = 283,
-        F3 = 284,
-        F4 = 285,
-        F5 = 286,
-        F6 = 287,
-        F7 = 288,
-        F8 = 289,
-        F9 = 290,
-        F10 = 291,
-        F11 = 292,
-        F12 = 293,
-        RightShift = 303,
-        LeftShift = 304,
-        RightControl = 305,
-        LeftControl = 306,
-        RightAlt = 307,
-        LeftAlt = 308,
         JoystickButton0 = 330,
         JoystickButton1 = 331,
         JoystickButton2 = 332,

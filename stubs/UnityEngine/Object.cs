@@ -3,20 +3,17 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    [Flags]
     public enum HideFlags
     {
-        None = 0,
         HideAndDontSave = 61
     }
 
     public class Object
     {
-        private static int nextInstanceId;
-        private int instanceId = ++nextInstanceId;
         private string objectName = string.Empty;
 
         /// <summary>Set when the object has been destroyed; it then compares equal to null.</summary>
@@ -46,7 +43,7 @@ namespace UnityEngine
 
         public override int GetHashCode()
         {
-            return instanceId;
+            return RuntimeHelpers.GetHashCode(this);
         }
 
         internal static bool IsAlive(Object o)
@@ -117,57 +114,18 @@ namespace UnityEngine
         //  Instantiate
         //----------------------------------------------------------------------
 
-        public static Object Instantiate(Object original)
-        {
-            return Clone(original, null, true, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Clone(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Clone(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Clone(original, null, true, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Clone(original, parent, true, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Clone(original, null, true, false, Vector3.zero, Quaternion.identity);
+            return (T)Clone(original, null);
         }
 
+        /// <summary>The clone keeps its local position and rotation under parent.</summary>
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Clone(original, parent, false, false, Vector3.zero, Quaternion.identity);
+            return (T)Clone(original, parent);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Clone(original, parent, worldPositionStays, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Clone(original, null, true, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Clone(original, parent, true, true, position, rotation);
-        }
-
-        private static Object Clone(Object original, Transform parent, bool worldStays, bool hasPose, Vector3 position, Quaternion rotation)
+        private static Object Clone(Object original, Transform parent)
         {
             if (!IsAlive(original))
             {
@@ -182,7 +140,6 @@ namespace UnityEngine
             {
                 // An asset (ScriptableObject, Sprite ...): a plain copy.
                 Object copy = (Object)original.MemberwiseClone();
-                copy.instanceId = ++nextInstanceId;
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -199,23 +156,14 @@ namespace UnityEngine
             }
 
             Transform t = root.transform;
-            if (hasPose)
-            {
-                t.Attach(parent, -1);
-                t.position = position;
-                t.rotation = rotation;
-            }
-            else if (parent != null && !worldStays)
+            if (parent != null)
             {
                 t.Attach(parent, -1);
             }
             else
             {
-                Vector3 worldPosition = source.transform.position;
-                Quaternion worldRotation = source.transform.rotation;
-                t.Attach(parent, -1);
-                t.position = worldPosition;
-                t.rotation = worldRotation;
+                t.position = source.transform.position;
+                t.rotation = source.transform.rotation;
             }
 
             Engine.Created(root);

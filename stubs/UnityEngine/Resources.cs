@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Load returns what the player registered under the path. An unregistered path asked as
-    /// Sprite, Texture2D, Font, AudioClip or TextAsset gives a blank placeholder named after the
+    /// Sprite or Font (the art the scripts load by path) gives a blank placeholder named after the
     /// path (the same object on each call); anything else gives null.
     /// </summary>
     public static class Resources
@@ -68,21 +68,9 @@ namespace UnityEngine
             {
                 made = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
             }
-            else if (type == typeof(Texture2D))
-            {
-                made = new Texture2D(1, 1);
-            }
             else if (type == typeof(Font))
             {
                 made = new Font();
-            }
-            else if (type == typeof(AudioClip))
-            {
-                made = AudioClip.Create(path, 22050, 1, 44100, false);
-            }
-            else if (type == typeof(TextAsset))
-            {
-                made = new TextAsset(string.Empty);
             }
             else
             {
@@ -143,7 +131,7 @@ namespace UnityEngine
 
         public AssetBundleRequest LoadAllAssetsAsync()
         {
-            return new AssetBundleRequest(null);
+            return new AssetBundleRequest();
         }
 
         public T LoadAsset<T>(string name) where T : Object
@@ -153,7 +141,7 @@ namespace UnityEngine
 
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
         {
-            return new AssetBundleRequest(null);
+            return new AssetBundleRequest();
         }
 
         public void Unload(bool unloadAllLoadedObjects)
@@ -171,21 +159,14 @@ namespace UnityEngine
 
     public sealed class AssetBundleRequest : AsyncOperation
     {
-        private readonly Object loaded;
-
-        internal AssetBundleRequest(Object loaded)
-        {
-            this.loaded = loaded;
-        }
-
         public Object asset
         {
-            get { return loaded; }
+            get { return null; }
         }
 
         public Object[] allAssets
         {
-            get { return loaded == null ? new Object[0] : new[] { loaded }; }
+            get { return new Object[0]; }
         }
     }
 
@@ -193,19 +174,16 @@ namespace UnityEngine
     //  Asset types
     //--------------------------------------------------------------------------
 
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
-
-    public sealed class Texture2D : Texture
+    public sealed class Texture2D : Object
     {
         public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
         }
+
+        public int width { get; private set; }
+        public int height { get; private set; }
 
         /// <summary>Takes the size from a PNG's IHDR chunk (no pixels are decoded).</summary>
         public bool LoadImage(byte[] data)
@@ -222,7 +200,6 @@ namespace UnityEngine
 
     public enum SpriteMeshType
     {
-        FullRect = 0,
         Tight = 1
     }
 
@@ -232,10 +209,7 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
@@ -245,10 +219,7 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
         {
             var sprite = new Sprite();
-            sprite.texture = texture;
             sprite.rect = rect;
-            sprite.pivot = new Vector2(rect.width * pivot.x, rect.height * pivot.y);
-            sprite.pixelsPerUnit = pixelsPerUnit;
             sprite.name = texture != null ? texture.name : string.Empty;
             return sprite;
         }
@@ -256,14 +227,6 @@ namespace UnityEngine
 
     public sealed class Font : Object
     {
-        public Font()
-        {
-        }
-
-        public Font(string name)
-        {
-            this.name = name;
-        }
     }
 
     public sealed class AudioClip : Object
@@ -283,23 +246,16 @@ namespace UnityEngine
         }
     }
 
-    public class TextAsset : Object
+    /// <summary>Only comes from asset bundles, and none ship: never made.</summary>
+    public sealed class TextAsset : Object
     {
-        private readonly string content;
-
-        public TextAsset(string text)
+        private TextAsset()
         {
-            content = text;
-        }
-
-        public string text
-        {
-            get { return content; }
         }
 
         public byte[] bytes
         {
-            get { return System.Text.Encoding.UTF8.GetBytes(content); }
+            get { return new byte[0]; }
         }
     }
 }

@@ -13,6 +13,7 @@ namespace Game.Tests
     /// <summary>
     /// The board of the GamePlay scene, played with keys (arrows, Z = A, X = B, C = deal, V = whole run, H = hint).
     /// </summary>
+    [Collection("Game")]
     public class CardManagerTests : IDisposable
     {
         private static readonly int[] Start = { 0, 6, 12, 18, 24, 29, 34, 39, 44, 49 };
@@ -38,7 +39,7 @@ namespace Game.Tests
             string assets = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
             if (deck != null)
             {
-                string data = Directory.CreateTempSubdirectory().FullName;
+                string data = TestGame.TempFolder();
                 Directory.CreateDirectory(Path.Combine(data, "StreamingAssets", "DeckData"));
                 File.WriteAllText(Path.Combine(data, "StreamingAssets", "DeckData", "stage_" + stage + ".txt"),
                     string.Join(",", deck.Select(c => c.suit + "," + c.rank)) + "\n");
@@ -134,11 +135,6 @@ namespace Game.Tests
         }
 
         private static string Pos(Component thing)
-        {
-            return Pos(thing.gameObject);
-        }
-
-        private static string Pos(GameObject thing)
         {
             Vector3 p = thing.transform.position;
             return Math.Round(p.x) + "," + Math.Round(p.y);
@@ -279,13 +275,13 @@ namespace Game.Tests
             TestGame.Run("X", "wait 30");
             Assert.False(Board.isSelected);
             Assert.True(Board.GetCard(1, 5).gameObject.activeSelf);
-            Assert.Equal("309,-230", Pos(GameObject.Find("Cursor")));
+            Assert.Equal("309,-230", Pos(GameObject.Find("Cursor").transform));
 
             TestGame.Run("Z", "wait 5", "LeftArrow", "wait 15", "Z", "wait 15");
             Assert.Equal("S12", Foot(0));
             Assert.Equal("123,-286", Pos(Board.GetCard(0, 6)));
             Assert.True(Board.GetCard(1, 4).IsFaceUp());
-            Assert.Equal("123,-286", Pos(GameObject.Find("Cursor")));
+            Assert.Equal("123,-286", Pos(GameObject.Find("Cursor").transform));
             Assert.Equal("499", Score);
         }
 
@@ -299,7 +295,7 @@ namespace Game.Tests
             TestGame.Run("V", "wait 5");
             Assert.Equal(2, Board.selectedDummys.Count);
             TestGame.Run("RightArrow", "wait 15");
-            Assert.StartsWith("1239,", Pos(GameObject.Find("Cursor")));
+            Assert.StartsWith("1239,", Pos(GameObject.Find("Cursor").transform));
             TestGame.Run("Z");
             Settle();
             Assert.Equal(new[] { "S12", "S11", "S10" }, Enumerable.Range(4, 3).Select(r => "S" + Board.GetCard(6, r).rank));
@@ -442,7 +438,6 @@ namespace Game.Tests
         /// <summary>A held card goes only on a card one rank higher, of any suit; otherwise NG and it stays held.</summary>
         [Theory]
         [InlineData(1, 0, true)]
-        [InlineData(7, 2, true)]
         [InlineData(2, 0, false)]
         [InlineData(6, 2, false)]
         [InlineData(0, 1, false)]

@@ -8,6 +8,7 @@ using Step = DealCardChecker.ShuffleLog;
 
 namespace Game.Tests
 {
+    [Collection("Game")]
     public class DeckTests : IDisposable
     {
         private static readonly FieldInfo CacheDeck = typeof(CardDealer).GetField("CacheDeck", BindingFlags.NonPublic | BindingFlags.Static);
@@ -30,7 +31,7 @@ namespace Game.Tests
         /// <summary>A project folder beside the working directory, as DeckStream's write path expects; returns its DeckData folder.</summary>
         private static string UseTempProject(string suitFolder)
         {
-            string root = Directory.CreateTempSubdirectory().FullName;
+            string root = TestGame.TempFolder();
             string assets = Path.Combine(root, "SpiderSolitaire", "Assets");
             Directory.CreateDirectory(Path.Combine(assets, "StreamingAssets", "DeckData", suitFolder));
             Directory.CreateDirectory(Path.Combine(root, "SpiderSolitaire", "Log", suitFolder));

@@ -9,6 +9,7 @@ namespace Game.Tests
     /// <summary>
     /// The screen jobs, each driven through the player's scene setups and keys.
     /// </summary>
+    [Collection("Game")]
     public class ScreenTests : IDisposable
     {
         public ScreenTests()
@@ -78,10 +79,7 @@ namespace Game.Tests
         [Fact]
         public void ThemeUnlockNoticeComesOnceBeforeTheStageSelect()
         {
-            string folder = TestGame.Boot("Title");
-            Save.SetThemeReleaseFlag(2);
-            Save.ConfirmSave();
-            TestGame.Boot("Title", folder);
+            string folder = TestGame.BootWithSave("Title", save => save.SetThemeReleaseFlag(2));
             TestGame.Run("wait 100", "Return", "wait 70");
             Assert.Equal(TextManager.GetText(LanguageManager.GetSystemLanguage(), TextManager.Scene.Option, "theme_2"), TextOf("ThemeDialog/ThemeImage/Text"));
             TestGame.Run("Return", "wait 120");
@@ -100,12 +98,12 @@ namespace Game.Tests
         [Fact]
         public void StageSelectShowsRecordsOverPagesAndGoesBack()
         {
-            string folder = TestGame.Boot("Title");
-            Save.SetClearFlag(true, 12);
-            Save.SetBestClearTimeIfNeed(754.6f, 12);
-            Save.SetBestScoreIfNeed(880, 12);
-            Save.ConfirmSave();
-            TestGame.Boot("Title", folder);
+            string folder = TestGame.BootWithSave("Title", save =>
+            {
+                save.SetClearFlag(true, 12);
+                save.SetBestClearTimeIfNeed(754.6f, 12);
+                save.SetBestScoreIfNeed(880, 12);
+            });
             TestGame.Run("wait 100", "Return", "wait 60", "Alpha2", "wait 40", "DownArrow", "wait 20");
             Assert.Equal("Normal", TextOf("SelectLevelCanvas/LeftTitleText"));
             Assert.Equal("12:34", TextOf("SelectLevelCanvas/BestTimeText"));
@@ -131,10 +129,7 @@ namespace Game.Tests
         [InlineData(true, "CardManager")]
         public void StartingAStageGoesThroughTheTutorialTheFirstTime(bool tutorialDone, string shown)
         {
-            string folder = TestGame.Boot("Title");
-            Save.SetFinishTutorial(tutorialDone);
-            Save.ConfirmSave();
-            TestGame.Boot("Title", folder);
+            TestGame.BootWithSave("Title", save => save.SetFinishTutorial(tutorialDone));
             TestGame.Run("wait 100", "Return", "wait 60", "Alpha4", "wait 40", "Return", "wait 100");
             Assert.NotNull(GameObject.Find(shown));
             Assert.Equal(31, Save.GetLastSelectStage());

@@ -15,6 +15,7 @@ using Xunit;
 namespace Game.Tests
 {
     // The game's services as the game uses them: save data, input, sound, achievements, assets, log, dealers.
+    [Collection("Game")]
     public class ServiceTests
     {
         // A real 3x2 RGB PNG file.
@@ -24,16 +25,6 @@ namespace Game.Tests
             + "joystick button 4=L, joystick button 5=R, joystick button 6=Minus, joystick button 7=Plus, "
             + "L_Stick_V 0.6=Up, L_Stick_V -0.6=Down, L_Stick_V 0.5=, L_Stick_H 0.6=Right, L_Stick_H -0.6=Left, "
             + "D_Pad_V 1=Up, D_Pad_V -1=Down, D_Pad_H 1=Right, D_Pad_H -1=Left, L_R_Trigger 0.1=L, L_R_Trigger -0.1=R";
-
-        // Boots the scene on save data written beforehand through the game's SavedataManager.
-        private static void BootWithSave(string scene, Action<SavedataManager> write)
-        {
-            string folder = TestGame.Boot(scene);
-            SavedataManager save = SavedataManager.GetSavedataManager();
-            write(save);
-            save.ConfirmSave();
-            TestGame.Boot(scene, folder);
-        }
 
         // Runs a frame so pending unlocks are stored, then lists the achievement numbers the Steam stand-in showed.
         private static string Unlocked()
@@ -84,7 +75,7 @@ namespace Game.Tests
         [Fact]
         public void SaveData_KeptAfterConfirmSaveAndNewStart()
         {
-            BootWithSave("Title", save =>
+            TestGame.BootWithSave("Title", save =>
             {
                 // The option screens read a setting before they change it.
                 save.GetMovableColumn();
@@ -126,7 +117,7 @@ namespace Game.Tests
         [Fact]
         public void SaveData_BestTimeOnlyWhenLower_BestScoreOnlyWhenHigher()
         {
-            BootWithSave("Title", save =>
+            TestGame.BootWithSave("Title", save =>
             {
                 save.SetBestClearTimeIfNeed(300f, 1);
                 save.SetBestClearTimeIfNeed(400f, 1);
@@ -176,7 +167,7 @@ namespace Game.Tests
         [InlineData(true, "W=Up, S=Down, A=Left, D=Right, Space=A, Return=A, K=B, L=X, J=SubA, H=Hint, Escape=Plus, Tab=Tab, Alpha1=Key1, Alpha9=Key9, Alpha0=Key10, UpArrow=, DownArrow=, Z=")]
         public void Input_KeyBindLayouts_PadButtonsAndAxes(bool wasd, string keys)
         {
-            BootWithSave("Title", save =>
+            TestGame.BootWithSave("Title", save =>
             {
                 save.GetKeyBind();
                 save.SetKeyBind(wasd);
@@ -193,7 +184,7 @@ namespace Game.Tests
         [Fact]
         public void Sound_TitleBgmAndSeAtSavedVolumes()
         {
-            BootWithSave("Title", save =>
+            TestGame.BootWithSave("Title", save =>
             {
                 save.SetBGMVolume(5);
                 save.SetSEVolume(1);
@@ -229,7 +220,7 @@ namespace Game.Tests
         [Fact]
         public void Achievements_TitleAndStageSelectUnlock()
         {
-            BootWithSave("Title", save =>
+            TestGame.BootWithSave("Title", save =>
             {
                 for (int stage = 31; stage <= 100; stage++)
                 {
@@ -298,7 +289,7 @@ namespace Game.Tests
         [Fact]
         public void Assets_StreamingPngBeforeResources_Cached()
         {
-            string data = Directory.CreateTempSubdirectory().FullName;
+            string data = TestGame.TempFolder();
             string icon = data + "/StreamingAssets/howto/ui_tutorial_icon_0";
             Directory.CreateDirectory(Path.GetDirectoryName(icon));
             File.WriteAllBytes(icon, Convert.FromHexString(Png3x2));
@@ -327,7 +318,7 @@ namespace Game.Tests
         [Fact]
         public void Assets_OtherFileKeptAsBytes_MissingGivesNull()
         {
-            string data = Directory.CreateTempSubdirectory().FullName;
+            string data = TestGame.TempFolder();
             Directory.CreateDirectory(data + "/StreamingAssets/howto");
             File.WriteAllText(data + "/StreamingAssets/howto/notes", "hello");
             Environment.SetEnvironmentVariable("UNITY_DATA_PATH", data);

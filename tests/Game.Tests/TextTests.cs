@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("Game")]
     public class TextTests
     {
         /// <summary>First run takes Steam's language; Options → Display changes it for the next screens.</summary>

@@ -40,13 +40,7 @@ namespace Player
             // Pause menu (inactive): its children are hidden while a sub-screen is open, so the
             // dialog, mini options and how-to guide are kept outside it.
             var pauseObject = Make("PauseMenu", null, false);
-            var menu = Make("MenuText", pauseObject);
-            for (int i = 0; i < 5; i++)
-            {
-                Make("menu_" + i, menu).transform.localPosition = new Vector3(0, 140 - 70 * i, 0);
-            }
-            var menuCursor = Make("MenuCursor", pauseObject).AddComponent<Image>();
-            menuCursor.color = new Color(1, 1, 1, 180 / 255f);
+            var (menu, menuCursor) = Menu(pauseObject, 5, 140);
             var pause = pauseObject.AddComponent<PauseMenu>();
             var how = HowTo<HowToPlayScene>();
             Set(pause, "MenuTextParent", menu);

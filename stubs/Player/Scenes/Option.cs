@@ -9,10 +9,8 @@ namespace Player
         internal static void Option()
         {
             Footer();
-            var frame = Make("TabDialog");
-            var tabs = frame.AddComponent<TabDialogFrame>();
-            Set(tabs, "ArrowLeft", Make("ArrowLeft", frame).AddComponent<SpriteRenderer>());
-            Set(tabs, "ArrowRight", Make("ArrowRight", frame).AddComponent<SpriteRenderer>());
+            var tabs = TabFrame();
+            var frame = tabs.gameObject;
             var gameTab = Make("GameTab", frame).AddComponent<SpriteRenderer>();
             var displayTab = Make("DisplayTab", frame).AddComponent<SpriteRenderer>();
 

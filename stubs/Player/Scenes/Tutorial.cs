@@ -28,14 +28,8 @@ namespace Player
         internal static ConfirmationDialog Dialog()
         {
             var go = Make("ConfirmationDialog", null, false);
-            var menu = Make("MenuText", go);
-            for (int i = 0; i < 2; i++)
-            {
-                Make("menu_" + i, menu).transform.localPosition = new Vector3(0, -70 - 70 * i, 0);
-            }
-            var cursor = Make("MenuCursor", go).AddComponent<Image>();
+            var (menu, cursor) = Menu(go, 2, -70);
             cursor.transform.localPosition = new Vector3(0, -140, 0);  // on menu_1 (no), the default
-            cursor.color = new Color(1, 1, 1, 180 / 255f);
             var dialog = go.AddComponent<ConfirmationDialog>();
             Set(dialog, "TitleText", Make("TitleText", go).AddComponent<Text>());
             Set(dialog, "Description", Make("Description", go).AddComponent<Text>());
@@ -50,10 +44,8 @@ namespace Player
         internal static T HowTo<T>() where T : HowToPlayScene
         {
             var how = Make("HowToPlay", null, false);
-            var frame = Make("TabDialog", how);
-            var tabs = frame.AddComponent<TabDialogFrame>();
-            Set(tabs, "ArrowLeft", Make("ArrowLeft", frame).AddComponent<SpriteRenderer>());
-            Set(tabs, "ArrowRight", Make("ArrowRight", frame).AddComponent<SpriteRenderer>());
+            var tabs = TabFrame(how);
+            var frame = tabs.gameObject;
             var scene = how.AddComponent<T>();
             Set(scene, "TabDialog", tabs);
             GameObject[] controls = new GameObject[4];  // pages; the controls tab's pages are made last
