@@ -384,20 +384,7 @@ public class CardManager : MonoBehaviour
         this.recorder.RecordDeal();
         this.gameDisplay.AddScore(MoveScore);
         this.soundManager.PlaySe(SeName.GameDealCard);
-
-        bool isReleased = false;
-        for (int column = 0; column < ColumnNum; column++)
-        {
-            if (this.ReleaseIfComplete(column))
-            {
-                this.TurnIfNeed(column);
-                isReleased = true;
-            }
-        }
-        if (isReleased)
-        {
-            this.cursor.CorrectCursorAfterRemoveCard();
-        }
+        this.StartCoroutine(this.ReleaseAfterCursorAction(false));
         return true;
     }
 
@@ -483,6 +470,8 @@ public class CardManager : MonoBehaviour
 
         List<Card> cards = this.columns[hintColumn];
         Card card = this.columns[column][row];
+        // The other hint key shows the hint again while a mark is up: the mark is replaced.
+        this.CancelHint();
         this.hintMarker = Instantiate(this.dummyCardPrefab);
         this.hintMarker.name = "Hint";
         this.hintMarker.transform.position = new Vector3(card.CalcPositionX(hintColumn), -card.CalcPositionY(cards.Count, cards), -1.0f);
@@ -576,8 +565,8 @@ public class CardManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Drops the held run on the column, then releases a completed run and turns up uncovered
-    /// cards.
+    /// Drops the held run on the column and turns up the card it uncovered; a completed run is
+    /// released on the next frame.
     /// </summary>
     private void MoveSelectedCards(int column)
     {
@@ -593,11 +582,40 @@ public class CardManager : MonoBehaviour
         this.recorder.RecordMove(fromColumn, fromRow, column, toRow);
         this.gameDisplay.AddScore(MoveScore);
         this.cursor.ChangePosition(column, toRow);
-
-        bool isReleased = this.ReleaseIfComplete(column);
-        this.soundManager.PlaySe(isReleased ? SeName.GameCardPutComplete : SeName.GameCardPut);
         this.TurnIfNeed(fromColumn);
-        this.TurnIfNeed(column);
+        // Nothing moves after a drop, so input is held until the release.
+        this.cardActionCount++;
+        this.StartCoroutine(this.ReleaseAfterCursorAction(true));
+    }
+
+    /// <summary>
+    /// Releases the runs that a deal or a drop completed, once the cursor has handled the move on
+    /// the board as the move left it: it re-seats itself on the first frame after the dealt cards
+    /// have arrived, and checks a drop in the frame of the drop. Then turns up the cards that the
+    /// releases uncovered and corrects the cursor.
+    /// </summary>
+    private IEnumerator ReleaseAfterCursorAction(bool isDrop)
+    {
+        if (!isDrop)
+        {
+            yield return new WaitWhile(() => this.isCardAction);
+        }
+        yield return null;
+
+        bool isReleased = false;
+        for (int column = 0; column < ColumnNum; column++)
+        {
+            if (this.ReleaseIfComplete(column))
+            {
+                this.TurnIfNeed(column);
+                isReleased = true;
+            }
+        }
+        if (isDrop)
+        {
+            this.cardActionCount--;
+            this.soundManager.PlaySe(isReleased ? SeName.GameCardPutComplete : SeName.GameCardPut);
+        }
         if (isReleased)
         {
             this.cursor.CorrectCursorAfterRemoveCard();

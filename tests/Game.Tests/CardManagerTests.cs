@@ -212,6 +212,30 @@ namespace Game.Tests
             {
                 chosen[28 - i] = (0, 12 - i);
             }
+            return Deck(chosen);
+        }
+
+        /// <summary>
+        /// Column 4 K♦ under 9♠..Q♠, column 3's foot K♣; the deals give column 4 Q♦..9♦ and then A♦,
+        /// column 5 (foot 8♦) 7♦..4♦, and in the fourth deal columns 6, 7 and 8 3♦, 2♦ and A♦.
+        /// </summary>
+        private static (int, int)[] EmptyingDeck()
+        {
+            var chosen = new Dictionary<int, (int, int)> { { 23, (2, 13) }, { 24, (3, 13) }, { 33, (3, 8) }, { 90, (3, 3) }, { 91, (3, 2) }, { 92, (3, 1) }, { 98, (3, 1) } };
+            for (int i = 0; i < 4; i++)
+            {
+                chosen[25 + i] = (0, 9 + i);
+                chosen[58 + 10 * i] = (3, 12 - i);
+                chosen[59 + 10 * i] = (3, 7 - i);
+            }
+            return Deck(chosen);
+        }
+
+        /// <summary>
+        /// The chosen cards in their places, the rest of two packs in order around them.
+        /// </summary>
+        private static (int, int)[] Deck(Dictionary<int, (int, int)> chosen)
+        {
             var rest = Enumerable.Range(0, 104).Select(i => (i / 13 % 4, i % 13 + 1)).ToList();
             foreach (var card in chosen.Values)
             {
@@ -369,7 +393,7 @@ namespace Game.Tests
             Assert.Equal("494", Score);
         }
 
-        /// <summary>While H is held a mark shows where the card under the cursor can go; none (NG) for a card with no place.</summary>
+        /// <summary>While H is held a mark shows where the card under the cursor can go, one for both hint keys; none (NG) for a card with no place.</summary>
         [Fact]
         public void HintMarksTheDestinationWhileHeld()
         {
@@ -379,6 +403,14 @@ namespace Game.Tests
             string shown = TestGame.Run("wait 2", "dump");
             Input.SetKey(KeyCode.H, false);
             Assert.Matches(new Regex(@"^Hint \(681, -286\)", RegexOptions.Multiline), shown);
+            Assert.DoesNotMatch(new Regex(@"^Hint ", RegexOptions.Multiline), TestGame.Run("wait 2", "dump"));
+
+            // Both hint keys, the pad's L trigger first: one mark, and none once both are up.
+            TestGame.Run("axis L_R_Trigger 1", "wait 2");
+            Input.SetKey(KeyCode.H, true);
+            Assert.Single(Regex.Matches(TestGame.Run("wait 2", "dump"), @"^Hint ", RegexOptions.Multiline));
+            Input.SetKey(KeyCode.H, false);
+            TestGame.Run("axis L_R_Trigger 0");
             Assert.DoesNotMatch(new Regex(@"^Hint ", RegexOptions.Multiline), TestGame.Run("wait 2", "dump"));
 
             TestGame.Run("RightArrow", "RightArrow", "RightArrow", "wait 15");
@@ -494,6 +526,35 @@ namespace Game.Tests
             Assert.Equal(9, Board.GetSelectableRowNumber(0));
             Assert.Equal("493", Score);
             Assert.DoesNotContain("GameCardRemoveComplete", TestGame.Log());
+        }
+
+        /// <summary>A deal, or a drop, completes K♦..A♦ on the whole column under the cursor: the release
+        /// empties it with no NG sound, and the next key (undo) still works.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ReleaseThatEmptiesTheCursorColumnLeavesInputWorking(bool byDrop)
+        {
+            this.Play(2, EmptyingDeck());
+            this.Moves("43 43 43 43");
+            Deal(4);
+            this.Moves("54 64 74");
+            Assert.Equal(12, Rows(4));
+            int log = TestGame.Log().Length;
+            if (byDrop)
+            {
+                this.Go(8);
+                TestGame.Run("V");
+            }
+            this.Go(4);
+            TestGame.Run("wait 15", byDrop ? "Z" : "C");
+            Settle();
+            Assert.Equal(0, Rows(4));
+            Assert.DoesNotContain("GameNgAlert", LogSince(log));
+
+            TestGame.Run("wait 15", "X");
+            Settle();
+            Assert.Equal(12, Rows(4));
         }
 
         /// <summary>Undoing the move that released a run brings back the run, the ace and both face-down cards, each in place.</summary>
