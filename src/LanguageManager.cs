@@ -71,9 +71,9 @@ public class LanguageManager
         }
         else if (System.Globalization.CultureInfo.CurrentCulture.Name.Contains("zh"))
         {
-            // Only these four names give Simplified. Every other name containing "zh", including
-            // "zh-CN", falls through to Traditional.
-            if (System.Globalization.CultureInfo.CurrentCulture.Name.AnyEqual("zh-CHS", "zh-Hant", "zh-MO", "zh-SG"))
+            // Only these four names give Simplified. Every other name containing "zh" falls
+            // through to Traditional.
+            if (System.Globalization.CultureInfo.CurrentCulture.Name.AnyEqual("zh-CHS", "zh-Hans", "zh-CN", "zh-SG"))
             {
                 lang = SystemLanguage.ChineseSimplified;
             }

@@ -476,7 +476,7 @@ public class OptionDisplayTab : BaseTabPage {
 		string message = "";
 		switch (MenuCursorNum) {
 			case 0:
-				message = "option_menu_6";
+				message = "option_menu_8";
 				break;
 			case 1:
 				message = "option_menu_7";

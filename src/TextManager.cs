@@ -45,6 +45,7 @@ public class TextManager
                 { "option_menu_5", new[] { "BGMの音量を調整します。", "Adjust the music volume.", "调整背景音乐的音量。", "調整背景音樂的音量。" } },
                 { "option_menu_6", new[] { "効果音の音量を調整します。", "Adjust the sound effect volume.", "调整音效的音量。", "調整音效的音量。" } },
                 { "option_menu_7", new[] { "表示する言語を選びます。", "Choose the display language.", "选择显示语言。", "選擇顯示語言。" } },
+                { "option_menu_8", new[] { "カードのデザインを選びます。", "Choose the card theme.", "选择卡牌的主题。", "選擇卡牌的主題。" } },
                 { "pause_resumption", new[] { "ゲームを再開します。", "Return to the game.", "继续游戏。", "繼續遊戲。" } },
                 { "pause_option", new[] { "ゲームの設定を変更します。", "Change the game settings.", "更改游戏设置。", "變更遊戲設定。" } },
                 { "pause_restart", new[] { "このステージを最初からやり直します。", "Restart this stage from the beginning.", "从头重新开始本关卡。", "從頭重新開始本關卡。" } },
@@ -55,6 +56,8 @@ public class TextManager
             Scene.Title, new Dictionary<string, string[]>()
             {
                 { "menu_start", new[] { "ゲーム開始", "Start", "开始游戏", "開始遊戲" } },
+                { "menu_howto", new[] { "遊び方", "How to play", "游戏玩法", "遊戲玩法" } },
+                { "menu_option", new[] { "オプション", "Options", "选项", "選項" } },
             }
         },
         {

@@ -30,7 +30,8 @@ namespace Game.Tests
                 Assert.Contains("Description (0, 0) \"调整光标的移动速度。\"", option);
                 Assert.Contains("B_btn (0, 0) \"保存并返回\"", option);
 
-                string display = TestGame.Run("Tab", "wait 30", "DownArrow", "wait 20", "dump");
+                Assert.Contains("Description (0, 0) \"选择卡牌的主题。\"", TestGame.Run("Tab", "wait 30", "dump"));
+                string display = TestGame.Run("DownArrow", "wait 20", "dump");
                 Assert.Contains("Description (0, 0) \"选择显示语言。\"", display);
                 Assert.Contains("Text (0, 0) \"标准\"", display);
                 Assert.Contains("Text (0, 0) \"通关10个关卡后解锁\"", display);
@@ -53,7 +54,7 @@ namespace Game.Tests
         /// <summary>Without Steam the first run's language comes from the system culture.</summary>
         [Theory]
         [InlineData("ja-JP", "ゲーム開始")]
-        [InlineData("zh-SG", "开始游戏")]
+        [InlineData("zh-CN", "开始游戏")]
         [InlineData("zh-TW", "開始遊戲")]
         [InlineData("fr-FR", "Start")]
         public void WithoutSteamSystemCultureChoosesLanguage(string culture, string start)

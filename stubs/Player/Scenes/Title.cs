@@ -14,12 +14,18 @@ namespace Player
             // TitleScene sits on the title canvas: its OnEnable runs again when the stage select closes.
             var titleCanvas = Make("TitleCanvas");
             var titleCanvasCanvas = titleCanvas.AddComponent<Canvas>();
-            var startGame = Make("StartGame", titleCanvas).AddComponent<Text>();
-            var setter = startGame.gameObject.AddComponent<TextSetter>();
-            Set(setter, "Scene", TextManager.Scene.Title);
-            Set(setter, "key", "menu_start");
-            var howToPlay = Make("HowToPlay", titleCanvas).AddComponent<Text>();
-            var option = Make("Option", titleCanvas).AddComponent<Text>();
+            // A menu entry whose TextSetter gives it the text of its key.
+            Text Entry(string name, string key)
+            {
+                var text = Make(name, titleCanvas).AddComponent<Text>();
+                var setter = text.gameObject.AddComponent<TextSetter>();
+                Set(setter, "Scene", TextManager.Scene.Title);
+                Set(setter, "key", key);
+                return text;
+            }
+            var startGame = Entry("StartGame", "menu_start");
+            var howToPlay = Entry("HowToPlay", "menu_howto");
+            var option = Entry("Option", "menu_option");
             var titleParent = Make("TitleParent", titleCanvas);
 
             var clearNumParent = Make("ClearNumParent");
