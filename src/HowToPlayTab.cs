@@ -336,7 +336,7 @@ public class HowToPlayTab : BaseTabPage
 
                 FadeInTween = tr.transform.DOLocalMoveX(0, PageMoveTime);
                 NowFadeInTarget = tr.gameObject;
-                sq.Append(NowFadeInTween).OnComplete(() => {
+                sq.Append(FadeInTween).OnComplete(() => {
                     NowFadeInTween = null;
                     NowFadeInTarget = null;
                 });

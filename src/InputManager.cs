@@ -88,9 +88,7 @@ public class InputManager : MonoBehaviour
         /// <summary> L, Hint, ボタン3 </summary>
         X,
 
-        /// <summary>
-        /// Y is never updated in Update, so its state always stays unpressed.
-        /// </summary>
+        /// <summary> Yボタン (joystick button 3) </summary>
         Y,
 
         /// <summary> Esc, ボタン7 </summary>
@@ -233,6 +231,7 @@ public class InputManager : MonoBehaviour
             keyInputStates[(int)Key.A].Update(InputManagerGetKeyWASD(KeyCode.Space) || InputManagerGetKeyWASD(KeyCode.Return) || InputManagerGetButton("joystick button 0"));
             keyInputStates[(int)Key.B].Update(InputManagerGetKeyWASD(KeyCode.K) || InputManagerGetButton("joystick button 1"));
             keyInputStates[(int)Key.X].Update(InputManagerGetKeyWASD(KeyCode.L) || InputManagerGetButton("joystick button 2"));
+            keyInputStates[(int)Key.Y].Update(InputManagerGetButton("joystick button 3"));
             keyInputStates[(int)Key.Plus].Update(InputManagerGetKeyWASD(KeyCode.Escape) || InputManagerGetButton("joystick button 7"));
             keyInputStates[(int)Key.Minus].Update(InputManagerGetButton("joystick button 6"));
             // Any positive trigger axis counts as L and any negative one as R, so both can never
@@ -253,6 +252,7 @@ public class InputManager : MonoBehaviour
             keyInputStates[(int)Key.A].Update(InputManagerGetKeyArrow(KeyCode.Z) || InputManagerGetKeyArrow(KeyCode.Return) || InputManagerGetButton("joystick button 0"));
             keyInputStates[(int)Key.B].Update(InputManagerGetKeyArrow(KeyCode.X) || InputManagerGetButton("joystick button 1"));
             keyInputStates[(int)Key.X].Update(InputManagerGetKeyArrow(KeyCode.C) || InputManagerGetButton("joystick button 2"));
+            keyInputStates[(int)Key.Y].Update(InputManagerGetButton("joystick button 3"));
             keyInputStates[(int)Key.Plus].Update(InputManagerGetKeyArrow(KeyCode.Escape) || InputManagerGetButton("joystick button 7"));
             keyInputStates[(int)Key.Minus].Update(InputManagerGetButton("joystick button 6"));
             keyInputStates[(int)Key.L].Update(InputManagerGetButton("joystick button 4") || InputManagerGetStickTrigger(tri) > 0.0f);

@@ -43,15 +43,17 @@ namespace Player
             Prefab("start/start_clear_medal").AddComponent<Animator>();
             Prefab("start/start_clear_medal_new").AddComponent<Animator>();
 
+            // Each set's sprites are named after the set (set_2/spade_12), so a dump shows the theme.
             foreach (string set in new[] { "0", "1", "2", "3", "t" })
             {
+                string folder = "set_" + set + "/";
                 var sprites = ScriptableObject.CreateInstance<CardSprites>();
-                sprites.heart = Ranks("heart");
-                sprites.dia = Ranks("dia");
-                sprites.spade = Ranks("spade");
-                sprites.club = Ranks("club");
-                sprites.reversed = Blank("reversed");
-                Resources.Register("set_" + set + "/CardSet_" + set, sprites);
+                sprites.heart = Ranks(folder + "heart");
+                sprites.dia = Ranks(folder + "dia");
+                sprites.spade = Ranks(folder + "spade");
+                sprites.club = Ranks(folder + "club");
+                sprites.reversed = Blank(folder + "reversed");
+                Resources.Register(folder + "CardSet_" + set, sprites);
             }
         }
 

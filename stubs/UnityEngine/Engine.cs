@@ -20,8 +20,8 @@ namespace UnityEngine
     /// - Frame() runs one 1/60 s frame: input advance, Start pass, Update, coroutines, LateUpdate,
     ///   audio/animator time, end of frame (destroy queue, then a pending scene load).
     /// - Reset() destroys everything (OnDisable/OnDestroy run) and clears input, time (FrameCount),
-    ///   Resources registrations, the PlayerPrefs cache, pending loads, and seeds Random with 0
-    ///   (so runs repeat).
+    ///   Resources registrations, the PlayerPrefs cache, pending loads, and seeds Random afresh
+    ///   from the clock, as Unity does at each start.
     /// Also engine-internal: Input.SetKey/SetButton/SetAxis, Resources.Register.
     /// Script methods (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy) are found
     /// by reflection; an exception in one is printed (as Unity logs it) and the frame goes on.
@@ -154,7 +154,7 @@ namespace UnityEngine
             Input.Reset();
             Resources.Reset();
             PlayerPrefs.Reset();
-            Random.InitState(0);
+            Random.InitState(Environment.TickCount);
         }
 
         //----------------------------------------------------------------------

@@ -288,7 +288,7 @@ namespace Game.Tests
             TestGame.Run("RightArrow", "wait 15", "Z", "wait 15");
             Assert.True(Board.isSelected);
             Assert.False(Board.GetCard(1, 5).gameObject.activeSelf);
-            Assert.Contains("  Card(Clone) (299, -240) [spade_12]", TestGame.Run("dump"));
+            Assert.Contains("  Card(Clone) (299, -240) [set_0/spade_12]", TestGame.Run("dump"));
 
             int log = TestGame.Log().Length;
             TestGame.Run("RightArrow", "wait 15", "Z", "wait 15");
@@ -449,7 +449,7 @@ namespace Game.Tests
             string time = GameObject.Find("Minute").GetComponent<Text>().text + ":" + GameObject.Find("Second").GetComponent<Text>().text;
             Assert.Contains("      Time (0, 0) \"" + time + "\"", dump);
             Assert.Contains("      Score (0, 0) \"1247\"", dump);
-            Assert.Equal(8, Regex.Matches(dump, @"^Card\(Clone\) \((820|860|900|940|980|1020|1060|1100), -4\d\d\) \[\w+_13\]", RegexOptions.Multiline).Count);
+            Assert.Equal(8, Regex.Matches(dump, @"^Card\(Clone\) \((820|860|900|940|980|1020|1060|1100), -4\d\d\) \[set_0/\w+_13\]", RegexOptions.Multiline).Count);
             Assert.True(data.GetClearFlag(stage));
             Assert.Equal(1247, data.GetBestScore(stage));
             Assert.Equal(time, TimeSpan.FromSeconds(Math.Floor(data.GetBestClearTime(stage))).ToString(@"mm\:ss"));

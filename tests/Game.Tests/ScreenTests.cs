@@ -249,6 +249,7 @@ namespace Game.Tests
         [InlineData("Z", "CardManager")]
         [InlineData("X", "OptionScene")]
         [InlineData("C", "TitleCanvas")]
+        [InlineData("joystick button 3", "HowToPlayScene")]
         public void LoadSceneTestSwitchesSceneByKey(string key, string shown)
         {
             TestGame.Boot("LoadSceneTest");

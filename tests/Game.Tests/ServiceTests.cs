@@ -21,7 +21,7 @@ namespace Game.Tests
         // A real 3x2 RGB PNG file.
         private const string Png3x2 = "89504E470D0A1A0A0000000D49484452000000030000000208020000001216F14D000000104944415478DA63F8CFC000410C70160041D205FB6FF116C70000000049454E44AE426082";
 
-        private const string PadInputs = "joystick button 0=A, joystick button 1=B, joystick button 2=X, joystick button 3=, "
+        private const string PadInputs = "joystick button 0=A, joystick button 1=B, joystick button 2=X, joystick button 3=Y, "
             + "joystick button 4=L, joystick button 5=R, joystick button 6=Minus, joystick button 7=Plus, "
             + "L_Stick_V 0.6=Up, L_Stick_V -0.6=Down, L_Stick_V 0.5=, L_Stick_H 0.6=Right, L_Stick_H -0.6=Left, "
             + "D_Pad_V 1=Up, D_Pad_V -1=Down, D_Pad_H 1=Right, D_Pad_H -1=Left, L_R_Trigger 0.1=L, L_R_Trigger -0.1=R";
