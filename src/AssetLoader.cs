@@ -244,9 +244,8 @@ public class AssetLoader : MonoBehaviour
         // spritesheet/normal.ab
         var bundlePath = bundlePathWithoutExt + ".ab";
 
-        // This match uses the name without ".ab", so it only hits when the name of the loaded
-        // bundle has no extension.
-        var bundle = referencedBundles.Find(a => a.name == bundlePathWithoutExt);
+        // A bundle keeps the name it was built under, ".ab" included.
+        var bundle = referencedBundles.Find(a => a.name == bundlePath);
         var contains = bundle != null;
         // StreamingAssets/spritesheet/normal.ab
         if (bundle == null)
@@ -321,9 +320,12 @@ public class AssetLoader : MonoBehaviour
             {
                 referencedBundles.Add(bundle);
             }
-            // Called even if the requested path was not among the keys added. The handler then
-            // finishes with a null asset and no retry.
-            ExitLoading(handler);
+            // Only a bundle that held the requested path ends the load; otherwise the next
+            // source is tried.
+            if (IsLoaded(path))
+            {
+                ExitLoading(handler);
+            }
         }
     }
 
@@ -383,6 +385,12 @@ public class AssetLoader : MonoBehaviour
 
         if (data != null)
         {
+            // A synchronous Load of the same path may have stored it while this read waited.
+            if (IsLoaded(path))
+            {
+                ExitLoading(handler);
+                yield break;
+            }
             // PNG data becomes a Texture2D or a Sprite only when T asks for that type. Any other T
             // stores the raw bytes.
             if (AssetLoaderUtil.PngToTexture.IsPng(data))
@@ -409,8 +417,7 @@ public class AssetLoader : MonoBehaviour
     private IEnumerator LoadFromResources<T>(LoadHandler<T> handler, bool async = false) where T : class
     {
         // Types outside UnityEngine.Object, such as byte[] or string, cannot come from Resources.
-        // Note that UnityEngine.Object itself is rejected here too.
-        if (!typeof(T).IsSubclassOf(typeof(UnityEngine.Object)))
+        if (typeof(T) != typeof(UnityEngine.Object) && !typeof(T).IsSubclassOf(typeof(UnityEngine.Object)))
         {
             yield break;
         }
@@ -446,7 +453,10 @@ public class AssetLoader : MonoBehaviour
 
         if (asset != null)
         {
-            body._loadedAssets.Add(path, asset);
+            if (!IsLoaded(path))
+            {
+                body._loadedAssets.Add(path, asset);
+            }
             ExitLoading(handler);
         }
     }

@@ -131,7 +131,7 @@ public class DeckStream
 
         Debug.Log("return file_name = " + filename);
 
-        string[] data = ReadDeckDataToArray(filename);
+        string[] data = ReadDeckDataToArray(suitDirectoryName + levelDirectoryName + filename);
 
         List<InvisibleCard> deck = GetDeckWithArray(data);
 

@@ -172,10 +172,15 @@ public static class Log
             // placeholders in the message count from {0} as well.
             messgae = "{0}: " + messgae;
         }
+        else
+        {
+            // Without args the message is still read as a format, so its braces are escaped.
+            messgae = messgae.Replace("{", "{{").Replace("}", "}}");
+        }
         // Stack traces are turned off for this one message, then set back to ScriptOnly, whatever
         // setting was there before.
         Application.SetStackTraceLogType(type, StackTraceLogType.None);
-        Debug.unityLogger.LogFormat(type, "[" + tag + "]" + messgae.Replace("{", "{").Replace("}", "}"), args);
+        Debug.unityLogger.LogFormat(type, "[" + tag + "]" + messgae, args);
         Application.SetStackTraceLogType(type, StackTraceLogType.ScriptOnly);
     }
 

@@ -233,9 +233,8 @@ public class SavedataManager : MonoBehaviour
      */
     public void SetMovableColumn(bool param)
     {
-        // Comparing against 1 means the uncached -1 counts as false, so setting false then writes
-        // 0.
-        if ((MovableColumn == 1) != param)
+        // Compared with the stored value, read first if it is not cached yet.
+        if (GetMovableColumn() != param)
         {
             MovableColumn = param ? 1 : 0;
             PlayerPrefs.SetInt("movable_column", MovableColumn);
@@ -267,7 +266,7 @@ public class SavedataManager : MonoBehaviour
      */
     public void SetShowHint(bool param)
     {
-        if ((Hint == 1) != param)
+        if (GetShowHint() != param)
         {
             Hint = param ? 1 : 0;
             PlayerPrefs.SetInt("show_hint", Hint);
@@ -294,7 +293,7 @@ public class SavedataManager : MonoBehaviour
 
     public void SetKeyBind(bool param)
     {
-        if ((KeyBind == 1) != param)
+        if (GetKeyBind() != param)
         {
             KeyBind = param ? 1 : 0;
             PlayerPrefs.SetInt("key_bind", KeyBind);
@@ -702,7 +701,7 @@ public class SavedataManager : MonoBehaviour
      */
     public void SetFinishTutorial(bool param)
     {
-        if ((finish_tutorial == 1) != param)
+        if (GetFinishTutorial() != param)
         {
             finish_tutorial = param ? 1 : 0;
             PlayerPrefs.SetInt("finish_tutorial", finish_tutorial);

@@ -79,8 +79,10 @@ public class SoundManager : MonoBehaviour
         if (nextBgmAction != null && afterStart && !bgmSource.isPlaying)
         {
             Debug.Log("finish jingle");
-            nextBgmAction();
+            // Cleared before the call, so a track the action queues with PlayBgmNext is kept.
+            Action nextAction = nextBgmAction;
             nextBgmAction = null;
+            nextAction();
         }
 
         // A clip counts as started only after its play position has moved past zero.

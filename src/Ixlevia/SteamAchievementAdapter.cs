@@ -50,7 +50,7 @@ namespace Ixlevia
 
             thisGamesId = (ulong)new CGameID(SteamUtils.GetAppID());
 
-            // A failed request leaves isInitialized false, so OnDestroyed will not unregister the
+            // A failed request leaves isInitialized false; OnDestroyed still unregisters the
             // callbacks set above.
             if (SteamUserStats.RequestCurrentStats() == false)
             {
@@ -141,7 +141,7 @@ namespace Ixlevia
         /// </summary>
         public void OnDestroyed()
         {
-            if(isInitialized == true)
+            if(onUserStatsReceived != null)
             {
                 SteamCallbacks.UserStatsReceived_t.UnregisterCallback(onUserStatsReceived);       //コールバック関数の登録解除
                 SteamCallbacks.UserStatsStored_t.UnregisterCallback(onUserStatsStored);           //登録解除

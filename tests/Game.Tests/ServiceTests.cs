@@ -77,10 +77,6 @@ namespace Game.Tests
         {
             TestGame.BootWithSave("Title", save =>
             {
-                // The option screens read a setting before they change it.
-                save.GetMovableColumn();
-                save.GetShowHint();
-                save.GetKeyBind();
                 save.SetCursorSpeed(0);
                 save.SetMovableColumn(true);
                 save.SetShowHint(false);
@@ -336,6 +332,21 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Assets: a load with no type reaches Resources; a synchronous load during an async one of the same path leaves both with the asset.</summary>
+        [Fact]
+        public void Assets_UntypedLoadFromResources_SyncLoadDuringAsync()
+        {
+            TestGame.Boot("Title");
+            Assert.IsType<GameObject>(AssetLoader.Load("ingame/DummyCard"));
+
+            LoadHandler<GameObject> pending = AssetLoader.LoadAsync<GameObject>("ingame/Card");
+            GameObject card = AssetLoader.Load<GameObject>("ingame/Card");
+            TestGame.Run("wait 5");
+            Assert.True(pending.isDone);
+            Assert.Same(card, pending.asset);
+            TestGame.Log();
+        }
+
         /// <summary>ImageLoader and SpriteLoader show the arrow sprite, the pad sprite after a pad button, the WASD sprite with that layout.</summary>
         [Fact]
         public void Loaders_ChoosePadArrowOrWasdSprite()
@@ -360,21 +371,21 @@ namespace Game.Tests
             Assert.Equal(new[] { "title/arrow title/arrow", "title/pad title/pad", "title/arrow title/arrow", "title/wasd title/wasd" }, shown);
         }
 
-        /// <summary>Log: each channel writes a line tagged with its name and time; arguments after the first fill the message.</summary>
+        /// <summary>Log: each channel writes a line tagged with its name and time; arguments after the first fill the message, and braces with no arguments stay as written.</summary>
         [Fact]
         public void Log_ChannelsWriteTaggedLines()
         {
             TestGame.Boot("Title");
             Log.Loading("plain");
             Log.LoadingWarning("file {1}", "AssetLoader", "x.png");
-            Log.Event("e");
+            Log.Event("e {0} {x}");
             Log.EventError("ee");
             Log.Save("s");
             Log.Movie("m");
             Log.OneSystem("o");
             Log.NetworkError("n");
             string log = Regex.Replace(TestGame.Log().Replace("\r", ""), @" \(\d\d:\d\d:\d\d\)\]", "]");
-            Assert.Contains("[loading]plain\nWarning: [loading]AssetLoader: file x.png\n[event]e\nError: [event]ee\n[save]s\n[movie]m\n[onesystem]o\nError: [network]n\n", log);
+            Assert.Contains("[loading]plain\nWarning: [loading]AssetLoader: file x.png\n[event]e {0} {x}\nError: [event]ee\n[save]s\n[movie]m\n[onesystem]o\nError: [network]n\n", log);
         }
 
         /// <summary>Dealers: 104 cards, 8 of each rank, suit mix by stage number mod 3; the debug dealer deals 8 ordered spade runs; GetDeck gives copies.</summary>
