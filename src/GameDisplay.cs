@@ -30,9 +30,9 @@ public class GameDisplay : MonoBehaviour
     {
         if (isTimeStop) return;
         time += Time.deltaTime;
-        // Refreshes the text only after more than one second has passed since the last refresh, so
-        // the displayed seconds can lag by up to a frame past each whole second.
-        if (Mathf.Abs(prevTime - time) > 1.0f)
+        // Refreshes the text when the whole second changes, so the displayed seconds lag by at
+        // most a frame.
+        if (Mathf.Floor(prevTime) != Mathf.Floor(time))
         {
             UpdateTime();
             prevTime = time;

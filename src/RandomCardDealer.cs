@@ -34,12 +34,11 @@ public class RandomCardDealer : CardDealer
             }
         }
 
-        // Each slot swaps with a random slot in the whole list, not only later ones, so not every
-        // order is equally likely.
+        // Each slot swaps with a random slot at or after it, so every order is equally likely.
         for (int i = 0; i < tmp_deck.Count; i++)
         {
             var tmp = tmp_deck[i];
-            int change = Random.Range(0, tmp_deck.Count);
+            int change = Random.Range(i, tmp_deck.Count);
             tmp_deck[i] = tmp_deck[change];
             tmp_deck[change] = tmp;
         }
