@@ -52,7 +52,7 @@ public class DontDestroyOnLoadScene : MonoBehaviour {
 				NextAction ();
 				StopCoroutine ("delayNextAction");
 				wait_num = 2;
-                    // Makes Fadeout0 skip its own interval wait.
+                    // Makes Fadeout0 go on to the next logo without its interval wait.
                     skipFlag = true;
 				break;
 			case 3:
@@ -96,7 +96,7 @@ public class DontDestroyOnLoadScene : MonoBehaviour {
         now_tween = logo_0.DOFade (1.0f, fadeTime).SetEase (ease)
 			.OnComplete (delegate() {
 				wait_num = 1;
-				StartCoroutine (delayNextAction(waitTime));
+				StartCoroutine ("delayNextAction", waitTime);
 			});
 	}
 
@@ -107,6 +107,7 @@ public class DontDestroyOnLoadScene : MonoBehaviour {
 			.OnComplete (delegate() {
 				wait_num = 2;
                 if (!skipFlag) StartCoroutine (delayNextAction(interval));
+                else NextAction ();
                 skipFlag = false;
             });
 	}
@@ -117,7 +118,7 @@ public class DontDestroyOnLoadScene : MonoBehaviour {
 			.SetEase (ease)
 			.OnComplete (delegate() {
 				wait_num = 3;
-				StartCoroutine (delayNextAction(waitTime));
+				StartCoroutine ("delayNextAction", waitTime);
 			});
 	}
 

@@ -22,7 +22,7 @@ public class HowToPlayTab : BaseTabPage
     /// </summary>
     [SerializeField] GameObject DotsParent;
     /// <summary>
-    /// Loaded in Start, so they are still null when OnEnable first calls ChangePage.
+    /// Loaded in Awake, so they are set when OnEnable first calls ChangePage.
     /// </summary>
     private Sprite PageDotOn;
     private Sprite PageDotOff;
@@ -91,6 +91,9 @@ public class HowToPlayTab : BaseTabPage
 
     private void Awake()
     {
+        PageDotOn = AssetLoader.Load<Sprite>("howto/ui_tutorial_icon_0");
+        PageDotOff = AssetLoader.Load<Sprite>("howto/ui_tutorial_icon_1");
+
         // 改行スペースの値をそれぞれ変更する。日本語の場合とそれ以外で異なるため。
         bool is_japan = SavedataManager.GetSavedataManager().GetLanguageSetting() == 2;
         foreach(Text tx in LineSpaceChangeText)
@@ -108,10 +111,6 @@ public class HowToPlayTab : BaseTabPage
 
     private void Start()
     {
-        PageDotOn = AssetLoader.Load<Sprite>("howto/ui_tutorial_icon_0");
-        PageDotOff = AssetLoader.Load<Sprite>("howto/ui_tutorial_icon_1");
-
-
         RemoveFooterDescription();
     }
 

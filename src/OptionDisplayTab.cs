@@ -213,6 +213,9 @@ public class OptionDisplayTab : BaseTabPage {
 			MenuCursorNum = (MenuCursorNum + MenuCursorPositionsY.Length - 1) % MenuCursorPositionsY.Length;
 			IsUpdate = true;
 			getKeyTime = EnableGetKeyTime;
+			if (MenuCursorNum == 0) {
+				getKeyTime = -1;
+			}
 		}
 
 		// 上下カーソル
@@ -220,6 +223,9 @@ public class OptionDisplayTab : BaseTabPage {
 			MenuCursorNum = (MenuCursorNum + 1) % MenuCursorPositionsY.Length;
 			IsUpdate = true;
 			getKeyTime = EnableGetKeyTime;
+			if (MenuCursorNum == MenuCursorPositionsY.Length - 1) {
+				getKeyTime = -1;
+			}
 		}
 		
 		if (IsUpdate) {
@@ -437,6 +443,7 @@ public class OptionDisplayTab : BaseTabPage {
 		UpdateLanguage();
 		// The language is stored immediately, while the text swap runs later from the queue.
 		LanguageManager.SetSystemLanguage(LanguageParam);
+		now_lang = LanguageParam;
 	}
 	
 	/// <summary>

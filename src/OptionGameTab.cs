@@ -242,11 +242,17 @@ public class OptionGameTab : BaseTabPage {
             this.MenuCursorNum = (this.MenuCursorNum + this.MenuCursorPositionsY.Length - 1) % this.MenuCursorPositionsY.Length;
             IsStart = true;
             this.getKeyTime = EnableGetKeyTime;
+            if (this.MenuCursorNum == 0) {
+                this.getKeyTime = -1;
+            }
         }
         if (input_manager.GetKeyDown(InputManager.Key.Down)) {
             this.MenuCursorNum = (this.MenuCursorNum + 1) % this.MenuCursorPositionsY.Length;
             IsStart = true;
             this.getKeyTime = EnableGetKeyTime;
+            if (this.MenuCursorNum == this.MenuCursorPositionsY.Length - 1) {
+                this.getKeyTime = -1;
+            }
         }
 
         if (IsStart) {
@@ -296,11 +302,11 @@ public class OptionGameTab : BaseTabPage {
             input = 1;
         }
 
-        // Unlike the immediate path, A/SubA here covers rows 1 and 2 but not the key-layout row 3.
+        // As on the immediate path, A/SubA toggles rows 1 and 2 and the key-layout row 3.
         if (input_manager.GetKeyDown(InputManager.Key.Right) ||
             (
              (input_manager.GetKeyDown(InputManager.Key.A) || input_manager.GetKeyDown(InputManager.Key.SubA))
-             && (this.MenuCursorNum == 1 || this.MenuCursorNum == 2)
+             && (this.MenuCursorNum == 1 || this.MenuCursorNum == 2 || this.MenuCursorNum == 3)
             )) {
             input = 2;
         }

@@ -51,9 +51,9 @@ public class OptionScene : MonoBehaviour {
         this.SetFooterText();
 
         foreach (var sprite in FadeSprite) {
-            // Keeps each sprite's alpha as set in the scene and fades to it from 0 over 0.25 s.
+            // Keeps each sprite's colour as set in the scene and fades its alpha up from 0 over 0.25 s.
             var color = sprite.color;
-            sprite.color = new Color(1, 1, 1, 0);
+            sprite.color = new Color(color.r, color.g, color.b, 0);
             sprite.DOFade(color.a, 0.25f);
         }
         foreach (var canvas in FadeCanvasGroup) {

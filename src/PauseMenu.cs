@@ -278,6 +278,10 @@ public class PauseMenu : MonoBehaviour
             MenuCursorNum = (MenuCursorNum + MenuNum - 1) % MenuNum;
             result = true;
             getKeyTime = EnableGetKeyTime;
+            if (MenuCursorNum == 0)
+            {
+                getKeyTime = -1;
+            }
         }
 
         if (inputManager.GetKeyDown(InputManager.Key.Down))
@@ -285,6 +289,10 @@ public class PauseMenu : MonoBehaviour
             MenuCursorNum = (MenuCursorNum + 1) % MenuNum;
             result = true;
             getKeyTime = EnableGetKeyTime;
+            if (MenuCursorNum == MenuNum - 1)
+            {
+                getKeyTime = -1;
+            }
         }
 
         if (result)
@@ -366,6 +374,12 @@ public class PauseMenu : MonoBehaviour
     {
         IsCursorAction = true;
         yield return new WaitForSeconds(delay);
+        // The move ends here, so its OnComplete cannot unlock input during the blink.
+        if (now_tween != null)
+        {
+            now_tween.Kill(true);
+        }
+        IsCursorAction = true;
         BlinkCursor(() =>
         {
             switch (MenuCursorNum)

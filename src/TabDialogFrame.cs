@@ -35,7 +35,8 @@ public class TabDialogFrame : MonoBehaviour
 
 	public bool canTabChange = true;
 
-	void Start()
+	// Awake, not Start: OnEnable shows the tabs before Start when the frame is first activated.
+	void Awake()
 	{
 		TabSpriteOn = AssetLoader.Load<Sprite>("option/ui_option_bar_1");
 		TabSpriteOff = AssetLoader.Load<Sprite>("option/ui_option_bar_0");

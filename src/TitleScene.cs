@@ -352,6 +352,10 @@ public class TitleScene : MonoBehaviour
 
             isMove = true;
             getKeyTime = EnableGetKeyTime;
+            if (MenuCursorNum == 0)
+            {
+                getKeyTime = -1;
+            }
         }
         if ((inputManager.GetKeyDown(InputManager.Key.Down)))
         {
@@ -361,6 +365,10 @@ public class TitleScene : MonoBehaviour
 
             isMove = true;
             getKeyTime = EnableGetKeyTime;
+            if (MenuCursorNum == (AllMenuNum - 1))
+            {
+                getKeyTime = -1;
+            }
         }
         if (isMove)
         {

@@ -38,15 +38,16 @@ namespace UnityEngine
             return StartCoroutine(routine, null);
         }
 
-        /// <summary>Starts the method of that name (a coroutine method of this behaviour).</summary>
-        public Coroutine StartCoroutine(string methodName)
+        /// <summary>Starts the method of that name (a coroutine method of this behaviour), with the one argument if given.</summary>
+        public Coroutine StartCoroutine(string methodName, object value = null)
         {
+            int parameters = value == null ? 0 : 1;
             MethodInfo method = null;
             for (Type t = GetType(); t != null && method == null; t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name == methodName && m.GetParameters().Length == 0 && typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
+                    if (m.Name == methodName && m.GetParameters().Length == parameters && typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
                     {
                         method = m;
                         break;
@@ -58,7 +59,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            var routine = (IEnumerator)method.Invoke(this, BindingFlags.DoNotWrapExceptions, null, null, null);
+            var routine = (IEnumerator)method.Invoke(this, BindingFlags.DoNotWrapExceptions, null, value == null ? null : new[] { value }, null);
             return StartCoroutine(routine, methodName);
         }
 

@@ -60,6 +60,24 @@ namespace Game.Tests
             TestGame.Log();
         }
 
+        /// <summary>A key late in a logo's hold fades that logo out before the next logo, or the title, comes.</summary>
+        [Fact]
+        public void LogoKeyLateInAHoldWaitsForTheFadeOut()
+        {
+            TestGame.Boot("Logo");
+            Image first = GameObject.Find("logo_0").GetComponent<Image>();
+            Image second = GameObject.Find("logo_1").GetComponent<Image>();
+            TestGame.Run("wait 160", "Z", "wait 12");
+            Assert.True(first.color.a > 0f);
+            Assert.Equal(0f, second.color.a);
+            TestGame.Run("wait 168", "Z", "wait 12");
+            Assert.True(second.color.a > 0f);
+            Assert.Null(GameObject.Find("TitleCanvas"));
+            TestGame.Run("wait 20");
+            Assert.NotNull(GameObject.Find("TitleCanvas"));
+            TestGame.Log();
+        }
+
         /// <summary>Each title menu entry opens its screen.</summary>
         [Theory]
         [InlineData(0, "SelectLevelCanvas")]
@@ -186,6 +204,18 @@ namespace Game.Tests
             TestGame.Log();
         }
 
+        /// <summary>Decide during a cursor move runs that entry once, even with a direction pressed during the blink; the options open with their tab lit.</summary>
+        [Fact]
+        public void PauseMenuDecideDuringAMoveRunsThatEntry()
+        {
+            TestGame.Boot("GamePlay");
+            TestGame.Run("wait 200", "Escape", "wait 20", "DownArrow", "wait 2", "Z", "wait 8", "DownArrow", "wait 60");
+            Assert.NotNull(GameObject.Find("MiniOption/GamePage"));
+            Assert.Null(GameObject.Find("HowToPlay/TabDialog"));
+            Assert.Equal("option/ui_option_bar_1", GameObject.Find("MiniOption/GameTab").GetComponent<SpriteRenderer>().sprite.name);
+            TestGame.Log();
+        }
+
         /// <summary>Every option of both tabs is saved and read back after the game is started again.</summary>
         [Fact]
         public void OptionsAreKeptForTheNextStart()
@@ -224,12 +254,14 @@ namespace Game.Tests
             TestGame.Log();
         }
 
-        /// <summary>How to play turns pages within each tab, switches tabs both ways, and goes back to the title.</summary>
+        /// <summary>How to play shows its page dots from the start, turns pages within each tab, switches tabs both ways, and goes back to the title.</summary>
         [Fact]
         public void HowToPlayTurnsPagesOnBothTabs()
         {
             TestGame.Boot("HowToPlay");
-            TestGame.Run("wait 5", "RightArrow", "wait 40", "RightArrow", "wait 40", "LeftArrow", "wait 40");
+            TestGame.Run("wait 5");
+            Assert.Equal("howto/ui_tutorial_icon_0", GameObject.Find("RulePage/DotsParent/Dot_0").GetComponent<SpriteRenderer>().sprite.name);
+            TestGame.Run("RightArrow", "wait 40", "RightArrow", "wait 40", "LeftArrow", "wait 40");
             Assert.NotNull(GameObject.Find("RulePage/PagesParent/page_1"));
             Assert.Null(GameObject.Find("RulePage/PagesParent/page_2"));
 

@@ -12,7 +12,7 @@ namespace Game.Tests
     [Collection("Game")]
     public class TextTests
     {
-        /// <summary>First run takes Steam's language; Options → Display changes it for the next screens.</summary>
+        /// <summary>First run takes Steam's language; Options → Display changes it for its own labels and the next screens.</summary>
         [Fact]
         public void ScreensShowSteamLanguageUntilOptionsChangeIt()
         {
@@ -36,7 +36,10 @@ namespace Game.Tests
                 Assert.Contains("Text (0, 0) \"标准\"", display);
                 Assert.Contains("Text (0, 0) \"通关10个关卡后解锁\"", display);
 
-                title = TestGame.Run("RightArrow", "wait 30", "X", "wait 60", "dump");
+                display = TestGame.Run("RightArrow", "wait 30", "Tab", "wait 10", "Tab", "wait 30", "dump");
+                Assert.Contains("Text (0, 0) \"" + TextManager.GetText((int)Language.Taiwanese, TextManager.Scene.Option, "theme_0") + "\"", display);
+
+                title = TestGame.Run("X", "wait 60", "dump");
                 Assert.Contains("StartGame (0, 0) \"開始遊戲\"", title);
                 Assert.Contains("Description (0, 0) \"變更遊戲設定。\"", title);
 
