@@ -206,8 +206,6 @@ public class AssetLoader : MonoBehaviour
 
     private void ExitLoading<T>(LoadHandler<T> handler, string error = null) where T : class
     {
-        var path = handler.path;
-
         if (handler.coroutine != null)
         {
             // Stops the chain that is running, so later sources cannot add the same key again and
@@ -242,7 +240,7 @@ public class AssetLoader : MonoBehaviour
             yield break;
         }
         // spritesheet/normal.ab
-        var bundlePath = bundlePathWithoutExt + ".ab";
+        var bundlePath = bundlePathWithoutExt + AssetBundlePath.assetBundleExt;
 
         // A bundle keeps the name it was built under, ".ab" included.
         var bundle = referencedBundles.Find(a => a.name == bundlePath);
@@ -335,7 +333,7 @@ public class AssetLoader : MonoBehaviour
         var name = targetAsset.name;
         // TextAssets go to the binary cache and keep their full name, extension included. Other
         // assets lose their extension.
-        bool errorIsByte = targetAsset is TextAsset;
+        bool isTextAsset = targetAsset is TextAsset;
         string bundlePathWithName;
         if (ignoreAssetName)
         {
@@ -344,7 +342,7 @@ public class AssetLoader : MonoBehaviour
         }
         else
         {
-            bundlePathWithName = bundlePathWithoutExt + "/" + (errorIsByte ? name : name.RemoveExtension());
+            bundlePathWithName = bundlePathWithoutExt + "/" + (isTextAsset ? name : name.RemoveExtension());
         }
         // Skips keys that are already cached. This keeps Dictionary.Add from throwing when a
         // bundle is reloaded.
@@ -353,7 +351,7 @@ public class AssetLoader : MonoBehaviour
             return;
         }
 
-        if (errorIsByte)
+        if (isTextAsset)
         {
             body._loadedBinaries.Add(bundlePathWithName, (targetAsset as TextAsset).bytes);
         }
@@ -471,7 +469,7 @@ public class AssetLoader : MonoBehaviour
         if (last < 0) return string.Empty;
         var p = path.Substring(0, last);
         if (p.Length < 2) return string.Empty;
-        if (includesExt) p += ".ab";
+        if (includesExt) p += AssetBundlePath.assetBundleExt;
         return p;
     }
 
@@ -535,7 +533,7 @@ public class AssetLoader : MonoBehaviour
         {
             if (load.path == path)
             {
-                return true; ;
+                return true;
             }
         }
         return false;
@@ -543,9 +541,9 @@ public class AssetLoader : MonoBehaviour
 
     public static bool IsLoaded(string path)
     {
-        var aFlag = body._loadedAssets.ContainsKey(path);
-        var bFlag = body._loadedBinaries.ContainsKey(path);
-        return aFlag || bFlag;
+        var inAssets = body._loadedAssets.ContainsKey(path);
+        var inBinaries = body._loadedBinaries.ContainsKey(path);
+        return inAssets || inBinaries;
     }
     public static T Pull<T>(string path) where T : class
     {
@@ -558,9 +556,9 @@ public class AssetLoader : MonoBehaviour
     {
         // A ".ab" path removes everything whose key starts with the bundle folder name. Because
         // this is a prefix match, "ui" also removes "ui2/...".
-        if (path.EndsWith(".ab"))
+        if (path.EndsWith(AssetBundlePath.assetBundleExt))
         {
-            RemoveStartWith(path.Replace(".ab", string.Empty));
+            RemoveStartWith(path.Replace(AssetBundlePath.assetBundleExt, string.Empty));
         }
         else
         {

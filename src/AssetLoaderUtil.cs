@@ -69,14 +69,14 @@ public static class AssetLoaderUtil
     /// Deletes files, or only files with that extension, including ".", throughout the tree.
     /// Subfolders that end up empty are removed, but the root folder is always kept.
     /// </summary>
-    public static void RemoveAllInDirectory(string dir, string extensionBinder = null, bool isRoot = true)
+    public static void RemoveAllInDirectory(string dir, string extension = null, bool isRoot = true)
     {
         DirectoryInfo di = new DirectoryInfo(dir);
         if (di.Exists)
         {
             foreach (var file in di.GetFiles())
             {
-                if (extensionBinder != null && file.Extension != extensionBinder)
+                if (extension != null && file.Extension != extension)
                 {
                     continue;
                 }
@@ -84,7 +84,7 @@ public static class AssetLoaderUtil
             }
             foreach (var d in di.GetDirectories())
             {
-                RemoveAllInDirectory(d.FullName, extensionBinder, false);
+                RemoveAllInDirectory(d.FullName, extension, false);
             }
             if (!isRoot && di.GetFiles().Length == 0 && di.GetDirectories().Length == 0)
             {

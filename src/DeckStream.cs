@@ -175,18 +175,18 @@ public class DeckStream
         return "level_" + (level + 1) + "/";
     }
 
-    string GetFileName(string file_path)
+    string GetFileName(string dir_path)
     {
         List<string> fileArr = new List<string>();
 
         // Picks a random .txt file name in the directory. If there is none, indexing the empty
         // list throws.
-        string[] tmpFilePath = Directory.GetFiles(file_path, "*.txt");
-        foreach (string temp in tmpFilePath)
+        string[] filePaths = Directory.GetFiles(dir_path, "*.txt");
+        foreach (string path in filePaths)
         {
             // Splits on '/' only and keeps just the last segment.
-            string[] temp2 = temp.Split('/');
-            fileArr.Add(temp2[temp2.Length - 1]);
+            string[] parts = path.Split('/');
+            fileArr.Add(parts[parts.Length - 1]);
         }
 
         string filename = fileArr[Random.Range(0, fileArr.Count)];
@@ -207,7 +207,7 @@ public class DeckStream
 
     List<InvisibleCard> GetDeckWithArray(string[] deckArray)
     {
-        List<InvisibleCard> temp = new List<InvisibleCard>();
+        List<InvisibleCard> deck = new List<InvisibleCard>();
 
         // Fields are read in suit,rank pairs. An odd field count throws at i + 1. All cards come
         // back face up.
@@ -217,9 +217,9 @@ public class DeckStream
             card.suit = SuitConverter.GetSuit(int.Parse(deckArray[i]));
             card.rank = int.Parse(deckArray[i + 1]);
             card.isFaceUp = true;
-            temp.Add(card);
+            deck.Add(card);
         }
 
-        return temp;
+        return deck;
     }
 }

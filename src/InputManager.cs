@@ -18,7 +18,7 @@ public class InputManager : MonoBehaviour
     /// True when the last input came from a gamepad button, stick, trigger or pad, false after a
     /// keyboard key was newly pressed.
     /// </summary>
-    private bool keyCheck;
+    private bool isPadInput;
 
     /// <summary>
     /// キーの状態(押されているか、押した瞬間かどうか)を記録するための構造体
@@ -155,18 +155,18 @@ public class InputManager : MonoBehaviour
         InputManager instance = null;
         // Looks for a placed object named "InputManager", then a clone named
         // "InputManager(Clone)", and only then creates one from the prefab.
-        var gameObject = GameObject.Find("InputManager");
-        if (gameObject != null)
+        var managerObj = GameObject.Find("InputManager");
+        if (managerObj != null)
         {
-            instance = gameObject.GetComponent<InputManager>();
+            instance = managerObj.GetComponent<InputManager>();
         }
         if (instance == null)
         {
             //「Clone」を含めた名前で探してみる
-            gameObject = GameObject.Find("InputManager(Clone)");
-            if (gameObject != null)
+            managerObj = GameObject.Find("InputManager(Clone)");
+            if (managerObj != null)
             {
-                instance = gameObject.GetComponent<InputManager>();
+                instance = managerObj.GetComponent<InputManager>();
             }
         }
         // それでもなかったら作る
@@ -182,7 +182,7 @@ public class InputManager : MonoBehaviour
     public bool IsButton
     {
         get {
-            return keyCheck;
+            return isPadInput;
         }
     }
     public bool IsCursor
@@ -337,7 +337,7 @@ public class InputManager : MonoBehaviour
     {
         if (Input.GetKeyDown(key))
         {
-            keyCheck = false;
+            isPadInput = false;
         }
         return Input.GetKey(key);
     }
@@ -345,7 +345,7 @@ public class InputManager : MonoBehaviour
     {
         if (Input.GetKeyDown(key))
         {
-            keyCheck = false;
+            isPadInput = false;
         }
         return Input.GetKey(key);
     }
@@ -353,27 +353,27 @@ public class InputManager : MonoBehaviour
     {
         if(Input.GetButtonDown(buttonName))
         {
-            keyCheck = true;
+            isPadInput = true;
         }
         return Input.GetButton(buttonName);
     }
-    public float InputManagerGetStickTrigger(float sticktriggerName)
+    public float InputManagerGetStickTrigger(float axisValue)
     {
         // Any nonzero stick or trigger value, however small, marks input as gamepad even when
         // below the 0.6 direction threshold.
-        if (sticktriggerName > 0.0f || sticktriggerName < 0.0f)
+        if (axisValue > 0.0f || axisValue < 0.0f)
         {
-            keyCheck = true;
+            isPadInput = true;
         }
-        return sticktriggerName;
+        return axisValue;
     }
-    public float InputManagerGetDPad(float DPadName)
+    public float InputManagerGetDPad(float axisValue)
     {
         // The pad only marks gamepad input at exactly plus or minus 1.
-        if (DPadName == 1.0f || DPadName == -1.0f)
+        if (axisValue == 1.0f || axisValue == -1.0f)
         {
-            keyCheck = true;
+            isPadInput = true;
         }
-        return DPadName;
+        return axisValue;
     }
 }

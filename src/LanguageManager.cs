@@ -41,8 +41,8 @@ public class LanguageManager
         }
         // Steam returns lowercase language API names such as "japanese" or "schinese". Anything
         // not listed still counts as success and maps to English.
-        string easy = SteamApps.GetCurrentGameLanguage();
-        switch (easy)
+        string steamLanguage = SteamApps.GetCurrentGameLanguage();
+        switch (steamLanguage)
         {
             case "japanese":
                 lang = SystemLanguage.Japanese;
@@ -155,9 +155,7 @@ public class LanguageManager
                 break;
         }
 
-        Font load_font = AssetLoader.Load<Font>(fontpath);
-
-        return load_font;
+        return AssetLoader.Load<Font>(fontpath);
     }
 
 

@@ -44,7 +44,7 @@ public class LoadSceneTest : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // This flag is never set to true in the shown code, so input is read every frame.
+        // This flag is never set to true, so input is read every frame.
         if (isSelectScene)
         {
             return;

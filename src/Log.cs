@@ -8,7 +8,7 @@ using UnityEngine;
 public static class Log
 {
     /// <summary>
-    /// Unused in the code shown. IsEnabled ignores its key.
+    /// Unused. IsEnabled ignores its key.
     /// </summary>
     public const string prefsPrefix = "SpiderSolitaire_log_";
 
@@ -165,22 +165,22 @@ public static class Log
         }
         // The local time is appended to the tag, for example "loading (12:34:56)".
         tag += DateTime.Now.ToString(" (HH':'mm':'ss)");
-        string messgae = str.ToString();
+        string message = str.ToString();
         if (args != null && args.Length > 0)
         {
             // When args are present, the first arg becomes a prefix through "{0}", so later
             // placeholders in the message count from {0} as well.
-            messgae = "{0}: " + messgae;
+            message = "{0}: " + message;
         }
         else
         {
             // Without args the message is still read as a format, so its braces are escaped.
-            messgae = messgae.Replace("{", "{{").Replace("}", "}}");
+            message = message.Replace("{", "{{").Replace("}", "}}");
         }
         // Stack traces are turned off for this one message, then set back to ScriptOnly, whatever
         // setting was there before.
         Application.SetStackTraceLogType(type, StackTraceLogType.None);
-        Debug.unityLogger.LogFormat(type, "[" + tag + "]" + messgae, args);
+        Debug.unityLogger.LogFormat(type, "[" + tag + "]" + message, args);
         Application.SetStackTraceLogType(type, StackTraceLogType.ScriptOnly);
     }
 

@@ -37,15 +37,13 @@ public class Processor
     public static void WriteAllBytes(string path, byte[] content, bool convertContent = true)
     {
         AssetLoaderUtil.CreateDirectoryIfNot(path);
-            // Direct write.
-            File.WriteAllBytes(path, content);
+        File.WriteAllBytes(path, content);
     }
 
     public static void WriteAllText(string path, string content, bool convertContent = true)
     {
         AssetLoaderUtil.CreateDirectoryIfNot(path);
-                // Direct write.
-                File.WriteAllText(path, content);
+        File.WriteAllText(path, content);
     }
 
     public static byte[] ReadAllBytes(string path, bool convertContent = true)

@@ -154,18 +154,18 @@ public class SavedataManager : MonoBehaviour
     public static SavedataManager GetSavedataManager()
     {
         SavedataManager savedataManager = null;
-        GameObject GameObject = GameObject.Find("SavedataManager");
-        if (GameObject != null)
+        GameObject managerObj = GameObject.Find("SavedataManager");
+        if (managerObj != null)
         {
-            savedataManager = GameObject.GetComponent<SavedataManager>();
+            savedataManager = managerObj.GetComponent<SavedataManager>();
         }
 
         if (savedataManager == null)
         {
-            GameObject = GameObject.Find("SavedataManager(Clone)");
-            if (GameObject != null)
+            managerObj = GameObject.Find("SavedataManager(Clone)");
+            if (managerObj != null)
             {
-                savedataManager = GameObject.GetComponent<SavedataManager>();
+                savedataManager = managerObj.GetComponent<SavedataManager>();
             }
         }
 
@@ -645,8 +645,8 @@ public class SavedataManager : MonoBehaviour
     public void SetBestClearTimeIfNeed(float param, int stage_num)
     {
         // Lower is better. An unplayed stage reads as 5999, so any time under that is recorded.
-        var cache = GetBestClearTime(stage_num);
-        if (cache > param)
+        var best_time = GetBestClearTime(stage_num);
+        if (best_time > param)
         {
             time[stage_num - 1] = param;
             PlayerPrefs.SetFloat("clear_time_" + stage_num, param);
@@ -674,8 +674,8 @@ public class SavedataManager : MonoBehaviour
      */
     public void SetBestScoreIfNeed(int param, int stage_num)
     {
-        var cache = GetBestScore(stage_num);
-        if (cache < param)
+        var best_score = GetBestScore(stage_num);
+        if (best_score < param)
         {
             score[stage_num - 1] = param;
             PlayerPrefs.SetInt("best_score_" + stage_num, param);

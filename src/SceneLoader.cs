@@ -18,18 +18,18 @@ public class SceneLoader: MonoBehaviour
     public static SceneLoader GetSceneLoader()
     {
         SceneLoader sceneLoader = null;
-        GameObject GameObject = GameObject.Find("SceneLoader");
-        if (GameObject != null)
+        GameObject managerObj = GameObject.Find("SceneLoader");
+        if (managerObj != null)
         {
-            sceneLoader = GameObject.GetComponent<SceneLoader>();
+            sceneLoader = managerObj.GetComponent<SceneLoader>();
         }
 
         if (sceneLoader == null)
         {
-            GameObject = GameObject.Find("SceneLoader(Clone)");
-            if (GameObject != null)
+            managerObj = GameObject.Find("SceneLoader(Clone)");
+            if (managerObj != null)
             {
-                sceneLoader = GameObject.GetComponent<SceneLoader>();
+                sceneLoader = managerObj.GetComponent<SceneLoader>();
             }
         }
 

@@ -51,7 +51,6 @@ public class SoundManager : MonoBehaviour
             var asset = AssetLoader.Load<GameObject>(path);
             var managerAsset = GameObject.Instantiate(asset);
             manager = managerAsset.GetComponent<SoundManager>();
-            AudioSource bgmSource = manager.GetComponentInChildren<AudioSource>();
         }
 
         return manager;

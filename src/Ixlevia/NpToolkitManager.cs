@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Ixlevia
 {
     /// <summary>
-    /// Holds no members and does nothing as shown.
+    /// Holds no members and does nothing.
     /// </summary>
     public class NpToolkitManager : MonoBehaviour
     {

@@ -15,7 +15,7 @@ namespace Ixlevia
         /// </summary>
         private ulong thisGamesId;                                 /// Steamで利用するID
         private bool isInitialized = false;                        /// 初期化フラグ
-        private bool isConnecting = false;                         /// 保存中フラグ
+        private bool isStoring = false;                         /// 保存中フラグ
         private bool isSetAchievement = false;                     /// 実績セットフラグ
         private Action<UserStatsReceived_t> onUserStatsReceived;
         private Action<UserStatsStored_t> onUserStatsStored;
@@ -64,14 +64,14 @@ namespace Ixlevia
         {
             // Unlocks are only flagged here; one StoreStats per frame at most, and never while a
             // store is still in flight.
-            if (isConnecting == false && isSetAchievement == true)
+            if (isStoring == false && isSetAchievement == true)
             {
                 if(SteamUserStats.StoreStats())
                 {
                     // The flag clears only when StoreStats is accepted, so a rejected call is
                     // retried next frame.
                     isSetAchievement = false;
-                    isConnecting = true;
+                    isStoring = true;
                 }
             }
         }
@@ -119,21 +119,21 @@ namespace Ixlevia
             var numAchievement = SteamUserStats.GetNumAchievements();
             // The array is sized by Steam's count, not the enum, and entries whose lookup fails
             // stay false.
-            var achieveCount = new bool[numAchievement];
+            var achieved = new bool[numAchievement];
 
-            bool fetchVal = false;
+            bool isAchieved = false;
 
             for (var i = 0; i < numAchievement; i++)
             {
                 Achievement achievement = (Achievement)i;
-                var success = SteamUserStats.GetAchievement(achievement.ToString(), out fetchVal);
+                var success = SteamUserStats.GetAchievement(achievement.ToString(), out isAchieved);
                 if(success)
                 {
-                    achieveCount[i] = fetchVal;
+                    achieved[i] = isAchieved;
                 }
             }
 
-            return achieveCount;
+            return achieved;
         }
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace Ixlevia
             // store.
             fetchCallback();        // コールバックの呼び出し
             // Clearing this lets Update send any unlocks set while this store was pending.
-            isConnecting = false;
+            isStoring = false;
         }
 
         /// <summary>
