@@ -18,26 +18,26 @@ public class CardSprites : ScriptableObject
     /// </summary>
     public Sprite Get(Suit suit, int rank)
     {
-        Sprite[] array = null;
+        Sprite[] sprites = null;
         switch (suit)
         {
             case Suit.Clubs:
-                array = club;
+                sprites = club;
                 break;
             case Suit.Diamonds:
-                array = dia;
+                sprites = dia;
                 break;
             case Suit.Spades:
-                array = spade;
+                sprites = spade;
                 break;
             // Any suit other than clubs, diamonds or spades falls back to the heart sprites.
             default:
-                array = heart;
+                sprites = heart;
                 break;
         }
-        if (rank - 1 < array.Length)
+        if (rank - 1 < sprites.Length)
         {
-            return array[rank - 1];
+            return sprites[rank - 1];
         }
         return null;
     }

@@ -172,7 +172,7 @@ public class ClearAnimation : MonoBehaviour
 
         StepQueue.Enqueue(() =>
         {
-            Animator LogoAnease = Instantiate(LogoAnim, AnimaCanvas.transform);
+            Animator LogoAnimation = Instantiate(LogoAnim, AnimaCanvas.transform);
 
             StartCoroutine("ReadyParticle");
 
@@ -186,7 +186,7 @@ public class ClearAnimation : MonoBehaviour
                 {
                     if (my_num == AnimaCards.Count - 1)
                         ShowAchievement();
-                }); ;
+                });
             }
         });
     }
@@ -204,13 +204,13 @@ public class ClearAnimation : MonoBehaviour
 
         particles.transform.position = pos;
 
-        Renderer[] color_arr = particles.GetComponents<Renderer>();
+        Renderer[] renderers = particles.GetComponents<Renderer>();
         
-        foreach (Renderer c in color_arr)
+        foreach (Renderer rend in renderers)
         {
             // One above the canvas order puts the shine above the canvas but below the first card,
             // which starts at plus 10.
-            c.sortingOrder = CanvasSortingOrder + 1;
+            rend.sortingOrder = CanvasSortingOrder + 1;
         }
 
         Destroy(particles.gameObject, 2.0f);
@@ -280,13 +280,13 @@ public class ClearAnimation : MonoBehaviour
 
             if (Score > BestScore)
             {
-                Image record_time = ScoreObject.transform.Find("record").GetComponent<Image>();
+                Image record_score = ScoreObject.transform.Find("record").GetComponent<Image>();
 
-                Color color = record_time.color;
+                Color color = record_score.color;
 
-                record_time.gameObject.SetActive(true);
-                record_time.color = new Color(color.r, color.g, color.b, 0);
-                record_time.DOFade(1, 0.5f).SetDelay(wait_time);
+                record_score.gameObject.SetActive(true);
+                record_score.color = new Color(color.r, color.g, color.b, 0);
+                record_score.DOFade(1, 0.5f).SetDelay(wait_time);
             }
 
             StartCoroutine("ReadyPaperEffect");
@@ -325,12 +325,12 @@ public class ClearAnimation : MonoBehaviour
         // The -50 Z keeps the confetti in front of the cards along the view axis.
         papers.transform.position =  new Vector3(960, 10, -50);
 
-        Renderer[] color_arr = papers.GetComponents<Renderer>();
+        Renderer[] renderers = papers.GetComponents<Renderer>();
 
-        foreach (Renderer c in color_arr)
+        foreach (Renderer rend in renderers)
         {
             // Plus 100 puts the confetti above every card for up to nine cards.
-            c.sortingOrder = CanvasSortingOrder + 100;
+            rend.sortingOrder = CanvasSortingOrder + 100;
         }
     }
 

@@ -48,7 +48,7 @@ public class Cursor : MonoBehaviour
     /// deal animation.
     /// </summary>
     private Queue<Action> cursorActionQueue = new Queue<Action>();
-    private bool isMoving = false;
+    private bool isWarping = false;
     private bool isMoveFromInput = false;
     public CardManager cardManager;
     public InputManager inputManager;
@@ -270,7 +270,7 @@ public class Cursor : MonoBehaviour
                     return;
                 }
             }
-            if (isMoving)
+            if (isWarping)
             {
                 // The two edge columns are where warps land, so a select during a warp jumps the
                 // warp to its end before the card under the cursor is read.
@@ -398,7 +398,7 @@ public class Cursor : MonoBehaviour
                     return;
                 }
             }
-            Int32 selectableRowNumber = cardManager.GetSelectableRowNumber(column);
+            int selectableRowNumber = cardManager.GetSelectableRowNumber(column);
 
             // A negative selectable row means the column has nothing to pick up. The key only does
             // something if a card is already held.
@@ -408,7 +408,7 @@ public class Cursor : MonoBehaviour
                 return;
             }
 
-            if(isMoving)
+            if(isWarping)
             {
                 if(GetColumn() == 0 || GetColumn() == 9)
                 {
@@ -899,7 +899,7 @@ public class Cursor : MonoBehaviour
 
         // Wrapping from column 9 to 0 plays a warp: the pointer leaves at one edge and comes back
         // at the other. This only happens when nothing is held and no warp is already running.
-        if (column == 0 && prevColumn == 9 && !cardManager.isSelected && !isMoving)    // 逆ワープ
+        if (column == 0 && prevColumn == 9 && !cardManager.isSelected && !isWarping)    // 逆ワープ
         {
             oldPointerPos = cursorAnim.GetPointerPos();
             List<Card> dummies = new List<Card>();
@@ -938,9 +938,9 @@ public class Cursor : MonoBehaviour
             prevColumn = column;
             prevRow = row;
 
-            isMoving = true;
+            isWarping = true;
             cursorAnim.WarpToLeft(oldPointerPos, -(row == -1 ? cardManager.GetDummyPosition(column).y : cardManager.GetCard(column, row).GetPosition().y), act, () => {
-                isMoving = false;
+                isWarping = false;
             });
 
             for (int i = 0; i < dummies.Count; ++i)
@@ -961,7 +961,7 @@ public class Cursor : MonoBehaviour
                 });
             }
         }
-        else if (column == 9 && prevColumn == 0 && !cardManager.isSelected && !isMoving) // 逆ワープ
+        else if (column == 9 && prevColumn == 0 && !cardManager.isSelected && !isWarping) // 逆ワープ
         {
             oldPointerPos = cursorAnim.GetPointerPos();
             List<Card> dummies = new List<Card>();
@@ -994,10 +994,10 @@ public class Cursor : MonoBehaviour
             prevColumn = column;
             prevRow = row;
 
-            isMoving = true;
+            isWarping = true;
             cursorAnim.WarpToRight(oldPointerPos, -(row == -1 ? cardManager.GetDummyPosition(column).y : cardManager.GetCard(column, row).GetPosition().y), act, () =>
             {
-                isMoving = false;
+                isWarping = false;
             });
 
             for (int i = 0; i < dummies.Count; ++i)
@@ -1017,7 +1017,7 @@ public class Cursor : MonoBehaviour
         }
         else
         {
-            if(isMoving)
+            if(isWarping)
             {
                 // A new move while a warp is running ends the warp at once, unless the cursor is
                 // still on an edge column.
@@ -1025,7 +1025,7 @@ public class Cursor : MonoBehaviour
                     cursorAnim.SkipWarp();
                 }
             }
-            isMoving = false;
+            isWarping = false;
 
             oldPointerPos = cursorAnim.GetPointerPos();
             List<Card> dummies = new List<Card>();

@@ -74,7 +74,7 @@ public class CursorAnimation : MonoBehaviour
     {
         sprRenderer.sprite = point;
         transform.position = old_pos;
-        Vector3 temp = sidePos;
+        Vector3 dest = sidePos;
         
         // In column 0 the hand is mirrored to point from the other side, and the x offset is
         // negated (-136 becomes 136).
@@ -85,10 +85,10 @@ public class CursorAnimation : MonoBehaviour
         else
         {
             transform.rotation = Quaternion.Euler(180, 0, 90);
-            temp.x = -temp.x;
+            dest.x = -dest.x;
         }
 
-        NowTween = transform.DOLocalMove(temp, ANIMATION_TIME * anim_ratio).SetEase(easing)
+        NowTween = transform.DOLocalMove(dest, ANIMATION_TIME * anim_ratio).SetEase(easing)
             .OnComplete(() =>
             {
                 if(callback != null) callback.Invoke();
@@ -110,14 +110,13 @@ public class CursorAnimation : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike the other moves, this does not reset the position first; old_pos is used as the local
-    /// destination.
+    /// Unlike the other moves, this does not reset the position first; it moves to local_dest.
     /// </summary>
-    public void MovePalm(Vector3 old_pos, float anim_ratio = 1, Action callback = null)
+    public void MovePalm(Vector3 local_dest, float anim_ratio = 1, Action callback = null)
     {
         sprRenderer.sprite = palm;
         transform.rotation = Quaternion.AngleAxis(0f, Vector3.forward);
-        NowTween = transform.DOLocalMove(old_pos, ANIMATION_TIME * anim_ratio).SetEase(easing)
+        NowTween = transform.DOLocalMove(local_dest, ANIMATION_TIME * anim_ratio).SetEase(easing)
             .OnComplete(() =>
             {
                 if(callback != null) callback.Invoke();

@@ -11,20 +11,18 @@ public class DebugCardDealer : CardDealer
     /// </summary>
     public override void SetDeck(int stage_num)
     {
-        List<InvisibleCard> temp = new List<InvisibleCard>();
-        for (int j = 0; j < 4 * 2; j++)
+        List<InvisibleCard> deck = new List<InvisibleCard>();
+        for (int j = 0; j < setNum; j++)
         {
-            for (int i = 0; i < 13; i++)
+            for (int i = 0; i < setCardNum; i++)
             {
                 InvisibleCard card = new InvisibleCard();
-                Suit suit = Suit.Spades;
-
-                card.Init(suit, i + 1, true );
-                temp.Add(card);
+                card.Init(Suit.Spades, i + 1, true );
+                deck.Add(card);
             }
         }
 
         LastChooseStage = stage_num;
-        CacheDeck = temp;
+        CacheDeck = deck;
     }
 }

@@ -55,19 +55,18 @@ public class LevelCardDealer : CardDealer
     public List<InvisibleCard> createDeck()
     {
         List<InvisibleCard> deck = null;
-        int c = 0;
+        int acceptedCount = 0;
         // The loop stops after DeckNum accepted decks or ChallengeNum attempts. A deck is accepted
         // only when it was made in fewer than MoveNum shuffles.
-        while (c < DeckNum && challenge < ChallengeNum)
+        while (acceptedCount < DeckNum && challenge < ChallengeNum)
         {
-            deck = null;
             ResetPrepare();
             deck = MakeDeck();
             if (deck != null)
             {
                 if (ShuffleCount < MoveNum)
                 {
-                    c++;
+                    acceptedCount++;
                 }
             }
 
@@ -89,7 +88,7 @@ public class LevelCardDealer : CardDealer
         return deck;
     }
 
-    System.Collections.Generic.List<InvisibleCard> compDeck = new System.Collections.Generic.List<InvisibleCard>();
+    List<InvisibleCard> compDeck = new List<InvisibleCard>();
     public IEnumerator AsyncCreateDeck()
     {
         System.DateTime now = System.DateTime.Now;
@@ -128,7 +127,7 @@ public class LevelCardDealer : CardDealer
                 CoroutineLog += "" + now.Hour + "時 " + now.Minute + "分 " + now.Second + "秒に終了\n";
                 OutPutLog(CoroutineLog);
 
-                UnityEngine.Debug.Log("処理1回終わり");
+                Debug.Log("処理1回終わり");
                 CoroutineLog = string.Empty;
                 challenge = 0;
                 miss_num = 0;
@@ -260,9 +259,9 @@ public class LevelCardDealer : CardDealer
         // is the last one undone here.
         for (int i = DealCards.Count - 1; i >= 0; i--)
         {
-            foreach (var Card in DealCards[i])
+            foreach (var card in DealCards[i])
             {
-                newCards.Add(Card);
+                newCards.Add(card);
             }
         }
 
@@ -286,7 +285,7 @@ public class LevelCardDealer : CardDealer
     {
         // Eight runs of 13 cards make the standard 104-card deck. With all suits, each suit gets
         // two runs.
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < setNum; i++)
         {
             switch (suitKind)
             {
@@ -395,11 +394,6 @@ public class LevelCardDealer : CardDealer
         // row - 1 is valid because candidates always have row >= 1, since the placeholder sits at
         // row 0.
         string move_src = "を " + (move_result.column + 1) + "行目の" + Fields[move_result.column][move_result.row - 1].suit + "_" + Fields[move_result.column][move_result.row - 1].rank + " へ移動\n";
-        int destNum = Fields[dest_column].Count - 1;
-
-        Suit dest = Fields[dest_column][destNum].suit;
-        int destR = Fields[dest_column][destNum].rank;
-
         string moveCards = string.Empty;
         for (int i = move_result.row; i < Fields[move_result.column].Count; i++)
         {
@@ -409,23 +403,23 @@ public class LevelCardDealer : CardDealer
 
         if (checkInfinity.Count == 1) { InfinityGuard.Add(checkInfinity); }
 
-        int l = Fields[move_result.column].Count - move_result.row;
+        int movedNum = Fields[move_result.column].Count - move_result.row;
 
         //指定した行下から最後にあるカードの削除
         Fields[dest_column].AddRange(Fields[move_result.column].GetRange(move_result.row, (Fields[move_result.column].Count - move_result.row)));
         Fields[move_result.column].RemoveRange(move_result.row, (Fields[move_result.column].Count - move_result.row));
 
-        string FieldNum = "" + (dest_column + 1) + "行目の ";
+        string destText = "" + (dest_column + 1) + "行目の ";
 
-        LogStack.Push(FieldNum + moveCards + move_src);
+        LogStack.Push(destText + moveCards + move_src);
         DealCardChecker.ShuffleLog log = new DealCardChecker.ShuffleLog();
         log.MoveKind = 0;
         // From and To are reversed relative to this move, so the log describes the forward move
         // that undoes it.
         log.FromColumn = dest_column;
-        log.FromCardNum = l;
+        log.FromCardNum = movedNum;
         log.ToColumn = move_result.column;
-        log.Text = FieldNum + moveCards + move_src;
+        log.Text = destText + moveCards + move_src;
         checkLog.Push(log);
 
         // About 9% of the time after a move, a suit run is also placed, and separately a deal is
@@ -522,16 +516,16 @@ public class LevelCardDealer : CardDealer
             // the lowest index wins.
             if (Fields[i].Count > longest_count)
             {
-                bool isThis = false;
+                bool hasCandidate = false;
                 foreach(CardInfo info in move_candidate)
                 {
                     if(info.column == i)
                     {
-                        isThis = true;
+                        hasCandidate = true;
                     }
                 }
 
-                if (isThis)
+                if (hasCandidate)
                 {
                     longest_count = Fields[i].Count;
                     longest_column = i;
@@ -624,25 +618,25 @@ public class LevelCardDealer : CardDealer
 
         if (Fields[selected.column].Count - 1 == selected.row)
         {
-            List<int> blank_column = new List<int>();
-            int shortest_field = 100;
+            List<int> shortest_columns = new List<int>();
+            int shortest_count = 100;
             foreach (var candidate in destination_candidate)
             {
-                if (Fields[candidate].Count < shortest_field)
+                if (Fields[candidate].Count < shortest_count)
                 {
-                    shortest_field = Fields[candidate].Count;
-                    blank_column.Clear();
-                    blank_column.Add(candidate);
+                    shortest_count = Fields[candidate].Count;
+                    shortest_columns.Clear();
+                    shortest_columns.Add(candidate);
                 }
-                else if (Fields[candidate].Count == shortest_field)
+                else if (Fields[candidate].Count == shortest_count)
                 {
-                    blank_column.Add(candidate);
+                    shortest_columns.Add(candidate);
                 }
             }
 
-            if (blank_column.Count > 0)
+            if (shortest_columns.Count > 0)
             {
-                return blank_column;
+                return shortest_columns;
             }
         }
 
@@ -776,9 +770,9 @@ public class LevelCardDealer : CardDealer
             {
                 virtulField[fNo] = new List<InvisibleCard>();
 
-                for (int csv = 0; csv < Fields[fNo].Count; csv++)
+                for (int row = 0; row < Fields[fNo].Count; row++)
                 {
-                    InvisibleCard FieldInvisible = Fields[fNo][csv];
+                    InvisibleCard FieldInvisible = Fields[fNo][row];
                     InvisibleCard copyInvisible = new InvisibleCard();
                     copyInvisible.Init(FieldInvisible.suit,FieldInvisible.rank, FieldInvisible.isFaceUp);
 
@@ -857,8 +851,8 @@ public class LevelCardDealer : CardDealer
 
         //引く山を決めてランダムに
         Queue<int> queueSuit = GetRandomChooseQueue(RemaingSuits.Count);
-        int s = queueSuit.Dequeue();
-        Suit suit = RemaingSuits[s];
+        int suitIndex = queueSuit.Dequeue();
+        Suit suit = RemaingSuits[suitIndex];
 
         //場所決めて無作為に
         Queue<int> queueField = GetRandomChooseQueue(Fields.Length);
@@ -893,7 +887,7 @@ public class LevelCardDealer : CardDealer
 
         // The run is pushed from King down to Ace, undoing a completed run that was removed in
         // play.
-        for (int i = 13; i > 0; i--)
+        for (int i = setCardNum; i > 0; i--)
         {
             InvisibleCard setCard = new InvisibleCard();
             setCard.rank = i;
@@ -902,15 +896,15 @@ public class LevelCardDealer : CardDealer
             Fields[whereField].Add(setCard);
         }
 
-        string fNum = "" + (whereField + 1) + "行目の " + suit.ToString() + "が揃ったので取り除く\n";
-        LogStack.Push(fNum);
-        RemaingSuits.RemoveAt(s);
+        string removeText = "" + (whereField + 1) + "行目の " + suit.ToString() + "が揃ったので取り除く\n";
+        LogStack.Push(removeText);
+        RemaingSuits.RemoveAt(suitIndex);
         DealCardChecker.ShuffleLog log = new DealCardChecker.ShuffleLog();
         log.MoveKind = 2;
         log.FromColumn = -1;
         log.FromCardNum = -1;
         log.ToColumn = whereField;
-        log.Text = fNum;
+        log.Text = removeText;
         checkLog.Push(log);
 
         DealCoolTime = 0;
@@ -1091,7 +1085,6 @@ public class LevelCardDealer : CardDealer
             txt += LogStack.Pop();
         }
 
-        System.DateTime dt = System.DateTime.Now;
         string directory = DeckStream.GetSuitDirectoryName(suitKind);
         string fileName = DeckStream.GetFileName(suitKind, ShuffleCount);
         System.IO.StreamWriter sw = new System.IO.StreamWriter("../SpiderSolitaire/Log/" + directory + "Log_" + fileName, false);

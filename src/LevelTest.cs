@@ -19,8 +19,7 @@ public class LevelTest : MonoBehaviour
 
     private void StartCreateDeck()
     {
-        var aa = dealer.AsyncCreateDeck();
-        StartCoroutine(aa);
+        StartCoroutine(dealer.AsyncCreateDeck());
     }
 
     // Update is called once per frame

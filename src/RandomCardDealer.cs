@@ -8,9 +8,9 @@ public class RandomCardDealer : CardDealer
     public override void SetDeck(int stage_num)
     {
         var tmp_deck = new System.Collections.Generic.List<InvisibleCard>();
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < setNum; i++)
         {
-            for (int j = 0; j < 13; j++)
+            for (int j = 0; j < setCardNum; j++)
             {
                 var card = new InvisibleCard();
                 Suit suit;
