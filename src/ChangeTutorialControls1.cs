@@ -23,11 +23,8 @@ public class ChangeTutorialControls1 : MonoBehaviour
     {
         info_trump = tutorial_controls_1_animator.GetCurrentAnimatorStateInfo(0);
 
-        float timeTrump = info_trump.normalizedTime;
         // Wraps looping normalized time into 0..1, so 2.3 loops in becomes 0.3, for other
         // animators to follow.
-        float normalizeTimeTrump = Mathf.Repeat(timeTrump, 1.0f);
-
-        TrumpAnimNormalizeTime = normalizeTimeTrump;
+        TrumpAnimNormalizeTime = Mathf.Repeat(info_trump.normalizedTime, 1.0f);
     }
 }

@@ -67,11 +67,11 @@ public class ChangeTutorialControls3 : MonoBehaviour
             // current state at the same point; 3.75 loops becomes 0.75.
             float normalizeTimeTrump = Mathf.Repeat(timeTrump, 1.0f);
 
-            int arrayStateHash_key = info_button.shortNameHash;
+            int stateHash_key = info_button.shortNameHash;
             
             // Replaying the hint's current state at the main animator's phase keeps the button
             // hint in step with the card animation every frame.
-            tutorial_controls_3_animator_button.Play(arrayStateHash_key, 0, normalizeTimeTrump);
+            tutorial_controls_3_animator_button.Play(stateHash_key, 0, normalizeTimeTrump);
             
 
         }
@@ -88,10 +88,10 @@ public class ChangeTutorialControls3 : MonoBehaviour
             float timeTrump = info_trump.normalizedTime;
             float normalizeTimeTrump = Mathf.Repeat(timeTrump, 1.0f);
 
-            int arrayStateHash_key = info_key.shortNameHash;
+            int stateHash_key = info_key.shortNameHash;
             
             // Same lock-step as the pad branch, applied to the keyboard hint animator instead.
-            tutorial_controls_3_animator_key.Play(arrayStateHash_key, 0, normalizeTimeTrump);
+            tutorial_controls_3_animator_key.Play(stateHash_key, 0, normalizeTimeTrump);
         }
         
     }

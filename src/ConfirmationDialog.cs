@@ -22,9 +22,6 @@ public class ConfirmationDialog : MonoBehaviour
 
     private int MenuCursorNum = 1;
 
-    /// <summary>
-    /// A second press is blocked until IsAlreadyInput is cleared from outside.
-    /// </summary>
     private InputManager inputManager;
 
     private float AnimDuration = 0.15f;
@@ -35,6 +32,9 @@ public class ConfirmationDialog : MonoBehaviour
 
     public bool CloseAfterAction = true;
 
+    /// <summary>
+    /// A second press is blocked until IsAlreadyInput is cleared from outside.
+    /// </summary>
     public bool IsAlreadyInput = false;
 
     public System.Action callback;

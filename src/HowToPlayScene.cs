@@ -54,19 +54,19 @@ public class HowToPlayScene : MonoBehaviour
         inputManager.SetShowInputLog(false);
 
         // タブダイアログに用意したタブなどの情報を設定
-        TabDialogFrame.TabDialogInner tb1 = new TabDialogFrame.TabDialogInner();
+        TabDialogFrame.TabDialogInner ruleDialog = new TabDialogFrame.TabDialogInner();
         // The tab entries are added in this order, so the rule tab is registered first and the
         // control tab second.
-        tb1.PageScript = RuleScript;
-        tb1.PageObject = RuleScript.gameObject;
-        tb1.TabSprite = RuleTab;
-        TabDialog.SetTabList(tb1);
+        ruleDialog.PageScript = RuleScript;
+        ruleDialog.PageObject = RuleScript.gameObject;
+        ruleDialog.TabSprite = RuleTab;
+        TabDialog.SetTabList(ruleDialog);
 
-        TabDialogFrame.TabDialogInner tb2 = new TabDialogFrame.TabDialogInner();
-        tb2.PageScript = ControllScript;
-        tb2.PageObject = ControllScript.gameObject;
-        tb2.TabSprite = ControllTab;
-        TabDialog.SetTabList(tb2);
+        TabDialogFrame.TabDialogInner controlDialog = new TabDialogFrame.TabDialogInner();
+        controlDialog.PageScript = ControllScript;
+        controlDialog.PageObject = ControllScript.gameObject;
+        controlDialog.TabSprite = ControllTab;
+        TabDialog.SetTabList(controlDialog);
 
         // Shared by every fade callback below so the background objects are switched on only once,
         // by whichever fade finishes first.

@@ -172,8 +172,8 @@ public class HowToPlayTab : BaseTabPage
             Transform tr = PagesParent.transform.Find("page_" + i);
             tr.gameObject.SetActive(i == PageNumber);
 
-            Transform Dots = DotsParent.transform.Find("Dot_" + i);
-            Dots.GetComponent<SpriteRenderer>().sprite = (i == PageNumber) ? PageDotOn : PageDotOff;
+            Transform dot = DotsParent.transform.Find("Dot_" + i);
+            dot.GetComponent<SpriteRenderer>().sprite = (i == PageNumber) ? PageDotOn : PageDotOff;
         }
 
         // Tells the tab frame whether the current page is the first and whether it is the last,
@@ -265,8 +265,8 @@ public class HowToPlayTab : BaseTabPage
             }
 
             // ページ下部のドットを更新
-            Transform Dots = DotsParent.transform.Find("Dot_" + i);
-            Dots.GetComponent<SpriteRenderer>().sprite = (i == PageNumber) ? PageDotOn : PageDotOff;
+            Transform dot = DotsParent.transform.Find("Dot_" + i);
+            dot.GetComponent<SpriteRenderer>().sprite = (i == PageNumber) ? PageDotOn : PageDotOff;
         }
 
         // Stored after the loop so the next page turn can stop these tweens.
@@ -343,8 +343,8 @@ public class HowToPlayTab : BaseTabPage
 
             }
 
-            Transform Dots = DotsParent.transform.Find("Dot_" + i);
-            Dots.GetComponent<SpriteRenderer>().sprite = (i == PageNumber) ? PageDotOn : PageDotOff;
+            Transform dot = DotsParent.transform.Find("Dot_" + i);
+            dot.GetComponent<SpriteRenderer>().sprite = (i == PageNumber) ? PageDotOn : PageDotOff;
         }
 
         // Records the new tweens for the next turn to interrupt.

@@ -119,7 +119,7 @@ public class OptionDisplayTab : BaseTabPage {
 				return;
 			}
 			// 連続で呼べる
-			float sec = 0.080000006f - now_tween.fullPosition;
+			float sec = AnimDuration * 0.8f - now_tween.fullPosition;
 			if (sec < 0) sec = 0;
 			StartCoroutine(DelayChangeSetting(input_manager, sec));
 		}
@@ -367,7 +367,7 @@ public class OptionDisplayTab : BaseTabPage {
 	/// </summary>
 	/// <param name="isOnEnable"></param>
 	private void UpdateTheme(bool isOnEnable = false) {
-		int LockedNum = Savedata.GetReleasedThemeNum();
+		int ReleasedNum = Savedata.GetReleasedThemeNum();
 		int NowThemeNum = Savedata.GetTheme();
 		// Loops over 4 themes, matching the four entries of ThemeArrowPositionX.
 		for (int i = 0; i < 4; i ++) {
@@ -375,7 +375,7 @@ public class OptionDisplayTab : BaseTabPage {
 			
 			// 解禁しているか
 			string image_name;
-			if (i <= LockedNum) {
+			if (i <= ReleasedNum) {
 				image_name = "ui_option_icon_theme_" + i;
 				if (i == NowThemeNum)
 					image_name += "_selected";
@@ -389,14 +389,14 @@ public class OptionDisplayTab : BaseTabPage {
 				Text text = parent.GetComponentInChildren<Text>();
 				text.fontSize = 20;
 				string message = TextManager.GetText(now_lang, TextManager.Scene.Option, "conditions");
-				int num = 0;
+				int need_clear_num = 0;
 				// For locked slots, ○ in the conditions text becomes 10 for theme 2 and 30 for
 				// theme 3, otherwise 0.
 				if (i == 2)
-					num = 10;
+					need_clear_num = 10;
 				if (i == 3)
-					num = 30;
-				text.text = message.Replace("○", num.ToString());
+					need_clear_num = 30;
+				text.text = message.Replace("○", need_clear_num.ToString());
                 text.font = LanguageManager.GetFont();
 			}
 			parent.GetComponent<Image>().sprite = AssetLoader.Load<Sprite>("option/" + image_name);
@@ -418,7 +418,7 @@ public class OptionDisplayTab : BaseTabPage {
 					// Placed first among siblings so it draws behind the theme icons.
 					obj.transform.SetAsFirstSibling();
 					// The effect removes itself after 1 second.
-					Destroy(obj.gameObject, 1f);
+					Destroy(obj, 1f);
 				}
 
 			}

@@ -507,9 +507,8 @@ public class OptionGameTab : BaseTabPage {
             }
         } else {
             this.SEParam++;
-            // Upper bound is BGMParamNum; it equals SEParamNum (both 5), so the range matches.
-            if (this.SEParam >= this.BGMParamNum) {
-                this.SEParam = this.BGMParamNum;
+            if (this.SEParam >= this.SEParamNum) {
+                this.SEParam = this.SEParamNum;
             }
         }
 

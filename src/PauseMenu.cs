@@ -141,8 +141,7 @@ public class PauseMenu : MonoBehaviour
         // Only one queued cursor action runs per frame, and only when no animation is playing.
         if (CursorActionQueue.Count > 0)
         {
-            var action = CursorActionQueue.Dequeue();
-            action.Invoke();
+            CursorActionQueue.Dequeue().Invoke();
             return;
         }
 

@@ -103,8 +103,8 @@ public class SelectStageDialog : MonoBehaviour
     private int StageNum
     {
         // Stage numbers are 1-based and run down each column of five first. For example, page 2
-        // with cursor column 1, row 3 gives 2*10 + 1*5 + 3 + 1 = 24.
-        get { return (NowPageNum * MaxPageNum + (MenuCursorNumX * 5) + MenuCursorNumY + 1); }
+        // with cursor column 1, row 3 gives 2*10 + 1*5 + 3 + 1 = 29.
+        get { return (NowPageNum * MaxPageNum + (MenuCursorNumX * AllMenuNumY) + MenuCursorNumY + 1); }
     }
 
     void OnEnable()
@@ -166,8 +166,8 @@ public class SelectStageDialog : MonoBehaviour
         // page (23)/10 = 2, index 3, column 0, row 3.
         NowPageNum = (firstClearStageNum - 1) / MaxPageNum;
         int cursorIndex = (firstClearStageNum - 1) % MaxPageNum;
-        MenuCursorNumX = cursorIndex / 5;
-        MenuCursorNumY = cursorIndex % 5;
+        MenuCursorNumX = cursorIndex / AllMenuNumY;
+        MenuCursorNumY = cursorIndex % AllMenuNumY;
     }
 
     private void PrepairPageDot()
@@ -247,10 +247,10 @@ public class SelectStageDialog : MonoBehaviour
 
                 // Builds the 1-based stage number of slot i on the current page. For example, page
                 // 3, slot 4 gives stage 35.
-                int num = NowPageNum * MaxPageNum + (i + 1);
+                int slotStageNum = NowPageNum * MaxPageNum + (i + 1);
 
-                bool state = savedataManager.GetClearFlag(num);
-                StageList[i].transform.Find("Medal").gameObject.SetActive(state);
+                bool isCleared = savedataManager.GetClearFlag(slotStageNum);
+                StageList[i].transform.Find("Medal").gameObject.SetActive(isCleared);
             }
         }
     }
@@ -614,8 +614,8 @@ public class SelectStageDialog : MonoBehaviour
                 now_tween.Kill();
                 now_tween = null;
                 PriorNum++;
-                // The page count is reused here as a 10-frame wait before normal movement.
-                priorWaitTime = MaxPageNum;
+                // A 10-frame wait before normal movement.
+                priorWaitTime = 10;
                 //SE再生
                 SoundManager.GetSoundManager().PlaySe(SeName.LevelCursor);
                 now_tween = MenuCursor.transform.DOLocalMoveX(MenuCursorPositionsX[MenuCursorNumX], AnimDuration).OnComplete(() =>
@@ -657,7 +657,7 @@ public class SelectStageDialog : MonoBehaviour
                 now_tween.Kill();
                 now_tween = null;
                 PriorNum++;
-                priorWaitTime = MaxPageNum;
+                priorWaitTime = 10;
                 //SE再生
                 SoundManager.GetSoundManager().PlaySe(SeName.LevelCursor);
                 now_tween = MenuCursor.transform.DOLocalMoveY(MenuCursorPositionsY[MenuCursorNumY], AnimDuration).OnComplete(() =>
@@ -900,24 +900,24 @@ public class SelectStageDialog : MonoBehaviour
     {
         for (int i = 0; i < MaxPageNum; i++)
         {
-            int num = 0;
+            int tierOffset = 0;
             // Numbering restarts per tier. For example, page 1 slot 0 shows No.1 (11 - 10), and
             // page 3 slot 0 shows No.1 (31 - 30).
             switch (NowPageNum)
             {
                 case 0:
-                    num = 0;
+                    tierOffset = 0;
                     break;
                 case 1:
                 case 2:
-                    num = MaxPageNum;
+                    tierOffset = MaxPageNum;
                     break;
                 default:
-                    num = 30;
+                    tierOffset = 30;
                     break;
             }
 
-            StageList[i].GetComponentInChildren<Text>().text = "No." + (NowPageNum * MaxPageNum + (1 + i) - num);
+            StageList[i].GetComponentInChildren<Text>().text = "No." + (NowPageNum * MaxPageNum + (1 + i) - tierOffset);
         }
     }
 
@@ -1098,19 +1098,19 @@ public class SelectStageDialog : MonoBehaviour
         // when both are done.
         for (int j = 0; j < 2; j++)
         {
-            bool check = true;
+            bool isPageCleared = true;
 
             for (int i = MaxPageNum + (MaxPageNum * j); i < MaxPageNum + (MaxPageNum * (j + 1)); i++)
             {
-                bool flag = savedataManager.GetClearFlag(i + 1);
+                bool isCleared = savedataManager.GetClearFlag(i + 1);
 
-                if (!flag)
+                if (!isCleared)
                 {
-                    check = false;
+                    isPageCleared = false;
                     break;
                 }
             }
-            if (check) { completeNum++; }
+            if (isPageCleared) { completeNum++; }
         }
         UpdateCompleteIcon(completeNum == 2, completeNum);
     }
@@ -1122,19 +1122,19 @@ public class SelectStageDialog : MonoBehaviour
         // all seven, so only six stars are ever shown.
         for (int j = 0; j < 7; j++)
         {
-            bool check = true;
+            bool isPageCleared = true;
 
             for (int i = 30 + (MaxPageNum * j); i < 30 + (MaxPageNum * (j + 1)); i++)
             {
-                bool flag = savedataManager.GetClearFlag(i + 1);
+                bool isCleared = savedataManager.GetClearFlag(i + 1);
 
-                if (!flag)
+                if (!isCleared)
                 {
-                    check = false;
+                    isPageCleared = false;
                     break;
                 }
             }
-            if (check) { completeNum++; }
+            if (isPageCleared) { completeNum++; }
         }
         UpdateCompleteIcon(completeNum == 7, completeNum);
     }

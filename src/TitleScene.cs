@@ -1,4 +1,4 @@
-using DG.Tweening; // DOTween‚ð“ü‚ê‚é
+using DG.Tweening; // DOTweenを入れる
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -83,7 +83,7 @@ public class TitleScene : MonoBehaviour
 		HideLRButton();
 		SetFooterText();
 		ClearNumParent.transform.DOLocalMoveX(-1550, 0.5f);
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < AllMenuNum; i++)
 		{
 			ChangeFontSize(i, (i == MenuCursorNum));
 		}
@@ -181,12 +181,12 @@ public class TitleScene : MonoBehaviour
                 if (inputManager.GetKeyDown(InputManager.Key.A) || inputManager.GetKeyDown(InputManager.Key.SubA))
                 {
                     // Time still left until the 0.08 s mark; clamped to zero once past it.
-                    float passed = AnimDuration * 0.8f - now_tween.fullPosition;
-                    if (passed < 0.0f)
+                    float remaining = AnimDuration * 0.8f - now_tween.fullPosition;
+                    if (remaining < 0.0f)
                     {
-                        passed = 0.0f;
+                        remaining = 0.0f;
                     }
-                    StartCoroutine(DelayUpdateButton(passed));
+                    StartCoroutine(DelayUpdateButton(remaining));
                 }
             }
             if (IsCursorAction)
